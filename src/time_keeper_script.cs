@@ -1,0 +1,100 @@
+using System;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+[Serializable]
+public class time_keeper_script : MonoBehaviour
+{
+	public float fadeSpeed = 1.5f;
+
+	private bool sceneStarting = true;
+
+	private bool sceneEnding;
+
+	public int food_for_winter = 10;
+
+	[NonSerialized]
+	public static int year = 1;
+
+	[NonSerialized]
+	public static int lifetime = 1;
+
+	public float time_factor = 0.00166f;
+
+	private float deltaT;
+
+	public Texture tut_map;
+
+	public bool map_shown;
+
+	/// <summary>
+	/// dt counts down from 100 on the first cycle only. After that, each cycle lasts 600 seconds.
+	/// </summary>
+	private float dt = 100f;
+
+	public virtual void Awake()
+	{
+	}
+
+	public virtual void Update()
+	{
+		if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && !map_shown)
+		{
+			GameObject gameObject = new GameObject();
+			map_shown = true;
+			Component component = gameObject.AddComponent("alert");
+			gameObject.transform.tag = "tut";
+			RuntimeServices.SetProperty(component.GetComponent("alert"), "splash_texture", tut_map);
+		}
+		dt -= Time.deltaTime;
+		// For the last 45 seconds of a cycle, lights dim, cold rises 5% and snow thickens on every
+		// frame. The effect therefore grows with frame rate.
+		if (dt < 45f)
+		{
+			int num = 0;
+			GameObject[] array = GameObject.FindGameObjectsWithTag("light");
+			int num2 = array.Length;
+			while (num < num2)
+			{
+				array[num].gameObject.light.intensity /= 1.001f;
+				num++;
+			}
+			backpack.cold_factor *= 1.05f;
+			particleSystem.emissionRate *= 1.002f;
+			RenderSettings.fogEndDistance /= 1.001f;
+		}
+		// In the last 15 seconds the fog closes in faster on top of the step above.
+		if (dt < 15f)
+		{
+			RenderSettings.fogEndDistance /= 1.006f;
+		}
+		// The first 45 seconds after a reset use the reciprocal factors to bring the dusk changes
+		// back.
+		if (dt > 555f)
+		{
+			int num3 = 0;
+			GameObject[] array2 = GameObject.FindGameObjectsWithTag("light");
+			int num4 = array2.Length;
+			while (num3 < num4)
+			{
+				array2[num3].gameObject.light.intensity *= 1.001f;
+				num3++;
+			}
+			backpack.cold_factor /= 1.05f;
+			particleSystem.emissionRate /= 1.002f;
+			RenderSettings.fogEndDistance *= 1.001f;
+		}
+		if (dt > 585f)
+		{
+			RenderSettings.fogEndDistance *= 1.006f;
+		}
+		if (dt < 0)
+		{
+			dt = 600f;
+		}
+	}
+
+	public virtual void Main()
+	{
+	}
+}
