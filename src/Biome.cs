@@ -1,15 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Serialized enum fields are stored as numbers, so inserting or reordering members changes what
-/// saved values mean.
-/// </summary>
-[System.Serializable]
-public enum EBiomeTypes
-{
-    EBT_NoBiome, EBT_Testing, EBT_Tundra, EBT_ForestEdge, EBT_HardDeciduos, EBT_ConiferForest, EBT_EasyDeciduous, EBT_Mountains
-}
-
 [System.Serializable]
 public class BiomeEnemy
 {

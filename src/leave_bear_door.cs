@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections;
 
 /// Script used in all 3 Bear doors to send level and go back to the World.
@@ -34,8 +33,8 @@ public class leave_bear_door : MonoBehaviour
             PlayerPrefs.SetInt("x", 1520);
             PlayerPrefs.SetInt("y", 5);
             PlayerPrefs.SetInt("z", 340);
-            PlayerPrefs.SetInt("coats", backpack.skins);
-            PlayerPrefs.SetInt("meat", backpack.meat);
+            PlayerPrefs.SetInt("coats", (int)backpack.skins);
+            PlayerPrefs.SetInt("meat", (int)backpack.meat);
             Application.LoadLevel("test_scene");
         }
     }

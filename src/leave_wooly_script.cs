@@ -37,8 +37,8 @@ public class leave_wooly_script : MonoBehaviour
             PlayerPrefs.SetInt("y", 5);
             PlayerPrefs.SetInt("z", 3431);
             // Backpack totals are saved to prefs before the scene load.
-            PlayerPrefs.SetInt("coats", backpack.skins);
-            PlayerPrefs.SetInt("meat", backpack.meat);
+            PlayerPrefs.SetInt("coats", (int)backpack.skins);
+            PlayerPrefs.SetInt("meat", (int)backpack.meat);
             Application.LoadLevel("test_scene");
         }
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 
 ///Places the Mammoth babies next to Mom when she is killed.

@@ -28,14 +28,14 @@ public class spawner : MonoBehaviour
 			timer -= Time.deltaTime;
 			
 			// restart cycle if period of dormancy is over
-			if (time_keeper_script.year >= year_to_produce && spawned == max_spawned) {
+			if (screen_fade_script.year >= year_to_produce && spawned == max_spawned) {
 				spawned = 0;
 				timer = average_spawn_time + Random.Range (-random_spawn_time, random_spawn_time);
 			}
 			
 			if (timer <= 0 && spawned < max_spawned && distanceToPlayer > 3500) {
 				spawned++;
-				if (spawned == max_spawned) year_to_produce = time_keeper_script.year + years_to_go_dormant;
+				if (spawned == max_spawned) year_to_produce = screen_fade_script.year + years_to_go_dormant;
 				float angle =(float) Random.Range(0, 6.28f);
 				// Radius is uniform, so spawns cluster toward the centre.
 				var radius = Random.Range(0, range);
