@@ -57,7 +57,10 @@ namespace UnityEngine
             while (true)
             {
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Engine.errors.Add(e); Console.Error.WriteLine(e); done = true; return; }
+                if (!more)
                 {
                     stack.Pop();
                     if (stack.Count == 0) { done = true; return; }

@@ -68,8 +68,7 @@ namespace UnityEngine
         }
         public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
-        internal static IEnumerable<GameObject> FindAll() { return Live; }
-        static IEnumerable<GameObject> Live { get { return Engine.objects.Where(g => !g.destroyed).ToArray(); } }
+        static IEnumerable<GameObject> Live { get { return Engine.SceneObjects(); } }
         public static GameObject Find(string name) { return Live.FirstOrDefault(g => g.name == name); }
         public static GameObject FindWithTag(string tag) { return Live.FirstOrDefault(g => g.tag == tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }

@@ -45,7 +45,7 @@ namespace UnityEngine
             clone.transform.position = position;
             clone.transform.rotation = rotation;
             foreach (var pair in map)
-                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
             foreach (var pair in map)
                 if (pair.Value is MonoBehaviour mb) Engine.Awake(mb);
             return map[original];

@@ -36,7 +36,7 @@ namespace UnityEngine
             hit = default(RaycastHit);
             Vector3 d = direction.normalized;
             float best = float.PositiveInfinity;
-            foreach (GameObject g in GameObject.FindAll())
+            foreach (GameObject g in Engine.SceneObjects())
                 foreach (Component c in g.components)
                 {
                     if (!(c is Collider col) || !col.enabled) continue;
@@ -67,8 +67,9 @@ namespace UnityEngine
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
-            if (near > far || far < 0) return -1;
-            return Math.Max(near, 0);
+            // A ray that starts inside a box does not hit it.
+            if (near > far || near < 0) return -1;
+            return near;
         }
     }
 
