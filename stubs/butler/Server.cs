@@ -16,8 +16,8 @@ namespace Butler
     {
         public readonly List<KeyValuePair<int, int>> events = new List<KeyValuePair<int, int>>();
         readonly TcpListener listener;
-        readonly string version;
-        int idsHandedOut;
+        public string version;
+        public int idsHandedOut;
 
         public Server(int port, string version = "7")
         {
