@@ -8,20 +8,6 @@ using Xunit;
 // J1-J6 and J32: the menu, the pop-ups and event reporting through the server stand-in.
 public class MenuTests : Scene
 {
-    // The port that test.runsettings' HTTP_PROXY names.
-    static readonly Butler.Server server = StartServer();
-    static Butler.Server StartServer() { var s = new Butler.Server(18917); s.Start(); return s; }
-
-    public MenuTests() { server.version = "7"; lock (server.events) server.events.Clear(); }
-
-    static void StepUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 500 && !done(); i++) { Engine.Step(0.02f); Thread.Sleep(5); }
-        Assert.True(done());
-    }
-
-    static bool Received(int e) { lock (server.events) return server.events.Any(x => x.Value == e && x.Key == PlayerPrefs.GetInt("pid")); }
-
     static menu_script Menu()
     {
         Add<Camera>(Make("Main Camera", Vector3.zero, "MainCamera"));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +10,14 @@ using Xunit;
 // would hold them, frames stepped, and touches delivered.
 public abstract class Scene
 {
+    // The server stand-in, on the port that test.runsettings' HTTP_PROXY names.
+    protected static readonly Butler.Server server = StartServer();
+    static Butler.Server StartServer() { var s = new Butler.Server(18917); s.Start(); return s; }
+
     protected Scene()
     {
+        server.version = "7";
+        lock (server.events) server.events.Clear();
         Engine.Reset();
         backpack.on = true;
         backpack.cold_factor = 1f;
@@ -22,6 +29,15 @@ public abstract class Scene
         screen_fade_script.year = 1;
         dog_ai_script.mouth = 0;
     }
+
+    protected static void StepUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++) { Engine.Step(0.02f); Thread.Sleep(5); }
+        Assert.True(done());
+    }
+
+    // The server got event e from the stored pid.
+    protected static bool Received(int e) { lock (server.events) return server.events.Any(x => x.Value == e && x.Key == PlayerPrefs.GetInt("pid")); }
 
     protected static GameObject Make(string name, Vector3 position, string tag = "Untagged")
     {
