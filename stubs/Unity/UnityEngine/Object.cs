@@ -20,7 +20,7 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public override bool Equals(object o) { return o is Object other ? this == other : o == null && IsNull(this); }
+        public override bool Equals(object o) { return ReferenceEquals(this, o) || o == null && IsNull(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name; }
 
