@@ -1,0 +1,122 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J27 prey, J28 beasts, J29 bosses, set up as the game's scenes hold them.
+public class AnimalTests : Scene
+{
+    static GameObject Animal<T>(string tag, Vector3 position) where T : MonoBehaviour
+    {
+        var go = Make(tag, position, tag);
+        Add<Animation>(go);
+        Add<AudioSource>(go);
+        Add<Collider>(go);
+        Add<Rigidbody>(go);
+        Add<T>(go);
+        return go;
+    }
+
+    static void SetDrops(MonoBehaviour ai)
+    {
+        foreach (var f in ai.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+        {
+            object drop = f.Name == "rag_prefab" ? Prefab("ragdoll") : f.Name == "spear_parent" ? Prefab("stuck spear", "spear") :
+                f.Name == "skin" || f.Name == "meat" ? (object)Prefab(f.Name, f.Name) : null;
+            if (drop == null) continue;
+            if (f.FieldType == typeof(Transform)) f.SetValue(ai, ((GameObject)drop).transform);
+            else if (f.FieldType == typeof(GameObject)) f.SetValue(ai, drop);
+        }
+    }
+
+    static GameObject Spear(Vector3 at) { return Make("spear", at, "spear"); }
+
+    static float Yaw(GameObject g) { return g.transform.eulerAngles.y; }
+
+    [Fact]
+    public void FoxIdlesStalksTheCloakFleesAtMostNinetyDegreesASecondAndDiesToASpear()
+    {
+        var man = Player(new Vector3(0, 0, 30));
+        var foxObj = Animal<fox_ai_script>("fox", Vector3.zero);
+        var fox = foxObj.GetComponent<fox_ai_script>();
+        SetDrops(fox);
+        Engine.Step(0.1f);
+        Assert.Equal(0, fox.state);
+        Assert.Equal("idle_fox", foxObj.animation.current);
+
+        var cloak = Make("coat", new Vector3(0, 0, 15), "cloak");
+        Engine.Step(0.1f);
+        Assert.Equal(2, fox.state);
+        Assert.Equal("stalk_fox", foxObj.animation.current);
+        Object.Destroy(cloak);
+
+        man.transform.position = new Vector3(0, 0, 12);
+        Engine.Steps(2, 0.1f);
+        Assert.Equal(3, fox.state);
+        float before = Yaw(foxObj);
+        Engine.Step(0.1f);
+        Assert.Equal(9f, System.Math.Abs(Mathf.Abs(Yaw(foxObj) - before) > 180 ? 360 - Mathf.Abs(Yaw(foxObj) - before) : Yaw(foxObj) - before), 2);
+        Run(3);
+        Vector3 away = foxObj.transform.position - man.transform.position;
+        Assert.InRange(Mathf.Abs(Yaw(foxObj) - Quaternion.LookRotation(away).eulerAngles.y), 0, 5);
+        Assert.True(away.magnitude > 14);
+        Assert.Equal("run_fox", foxObj.animation.current);
+
+        var spear = Spear(foxObj.transform.position);
+        Hit(foxObj, spear);
+        Engine.Step(0.1f);
+        Assert.False(spear);
+        Assert.Single(Named("skin(Clone)"));
+        Assert.Equal("spear2", Named("stuck spear(Clone)").Single().tag);
+        Assert.Equal("none", foxObj.tag);
+        Assert.True(foxObj.collider.isTrigger);
+        Assert.Null(foxObj.rigidbody);
+    }
+
+    [Fact]
+    public void PenguinAndSealDieToASpearWithMeatGrowThePlayerAndReportEventThree()
+    {
+        PlayerPrefs.SetInt("pid", 12);
+        Player(new Vector3(0, 0, 50));
+        var penguin = Animal<penguin_ai_script>("penguin", Vector3.zero);
+        SetDrops(penguin.GetComponent<penguin_ai_script>());
+        var seal = Animal<seal_ai_script>("seal", new Vector3(20, 0, 0));
+        SetDrops(seal.GetComponent<seal_ai_script>());
+        Engine.Step(0.1f);
+        Hit(penguin, Spear(Vector3.zero));
+        Assert.Equal(1, PlayerPrefs.GetInt("lifestage"));
+        Assert.Single(Named("meat(Clone)"));
+        Assert.Equal("Die", penguin.animation.current);
+        StepUntil(() => Received(3));
+        lock (server.events) server.events.Clear();
+
+        Hit(seal, Spear(Vector3.zero));
+        int meat = seal.transform.localScale.x > 1.2f ? 2 : 1;
+        Assert.Equal(1 + meat, Named("meat(Clone)").Length);
+        StepUntil(() => Received(3));
+    }
+
+    [Fact]
+    public void ABearKillsPenguinsAndSealsAndACloserPredatorIsTheThreat()
+    {
+        Player(new Vector3(0, 0, 20));
+        var penguin = Animal<penguin_ai_script>("penguin", Vector3.zero);
+        SetDrops(penguin.GetComponent<penguin_ai_script>());
+        var seal = Animal<seal_ai_script>("seal", new Vector3(5, 0, 0));
+        SetDrops(seal.GetComponent<seal_ai_script>());
+        var wolf = Make("wolf", new Vector3(0, 0, 3), "wolf");
+        Engine.Step(0.1f);
+        Assert.Same(wolf, penguin.GetComponent<penguin_ai_script>().FindClosestThreat());
+        Assert.Same(wolf, seal.GetComponent<seal_ai_script>().FindClosestThreat());
+        Object.Destroy(wolf);
+        Engine.Step(0.1f);
+        Assert.Equal("Man", penguin.GetComponent<penguin_ai_script>().FindClosestThreat().name);
+
+        var bear = Make("bear", Vector3.zero, "bear");
+        Hit(penguin, bear);
+        Hit(seal, bear);
+        Assert.Equal(2, Named("meat(Clone)").Length);
+        Assert.Equal("none", penguin.tag);
+        Assert.Equal("none", seal.tag);
+        Assert.Equal(0, PlayerPrefs.GetInt("lifestage"));
+    }
+}
