@@ -54,12 +54,12 @@ public class AnimalTests : Scene
         Assert.Equal(3, fox.state);
         float before = Yaw(foxObj);
         Engine.Step(0.1f);
+        Assert.Equal("run_fox", foxObj.animation.current);
         Assert.Equal(9f, System.Math.Abs(Mathf.Abs(Yaw(foxObj) - before) > 180 ? 360 - Mathf.Abs(Yaw(foxObj) - before) : Yaw(foxObj) - before), 2);
         Run(3);
         Vector3 away = foxObj.transform.position - man.transform.position;
         Assert.InRange(Mathf.Abs(Yaw(foxObj) - Quaternion.LookRotation(away).eulerAngles.y), 0, 5);
         Assert.True(away.magnitude > 14);
-        Assert.Equal("run_fox", foxObj.animation.current);
 
         var spear = Spear(foxObj.transform.position);
         Hit(foxObj, spear);
