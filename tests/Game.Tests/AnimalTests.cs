@@ -119,4 +119,46 @@ public class AnimalTests : Scene
         Assert.Equal("none", seal.tag);
         Assert.Equal(0, PlayerPrefs.GetInt("lifestage"));
     }
+
+    [Theory]
+    [InlineData(typeof(moose_ai_script), "moose")]
+    [InlineData(typeof(yak_ai_script), "yak")]
+    [InlineData(typeof(walrus_ai_script), "walrus")]
+    [InlineData(typeof(RamAiScript), "ram")]
+    [InlineData(typeof(wolf_ai_script), "wolf")]
+    public void BeastsChargeDieToASpearWithTheirDropsAndKillOnTouch(System.Type kind, string tag)
+    {
+        PlayerPrefs.SetInt("pid", 2);
+        var man = Player(new Vector3(0, 0, 7));
+        GameObject Beast()
+        {
+            var go = Make(tag, Vector3.zero, tag);
+            foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) go.AddComponent(t);
+            SetDrops((MonoBehaviour)go.GetComponent(kind));
+            return go;
+        }
+        var beast = Beast();
+        var ai = (MonoBehaviour)beast.GetComponent(kind);
+        beast.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Run(0.5f);
+        Assert.Empty(Engine.errors);
+        Assert.True((beast.transform.position - man.transform.position).magnitude < 7, beast.transform.position.ToString());
+
+        Hit(beast, Spear(beast.transform.position));
+        Run(5);
+        Assert.Empty(Engine.errors);
+        Assert.NotEmpty(Named("skin(Clone)"));
+        Assert.Equal("spear2", Named("stuck spear(Clone)").Single().tag);
+        Hit(beast, man);
+        Assert.Empty(Named("ragdoll(Clone)"));
+
+        Engine.Step(0.1f);
+        Hit(Beast(), man);
+        Engine.Step(0.1f);
+        Assert.False(man);
+        Assert.Single(Named("ragdoll(Clone)"));
+        PlayerPrefs.SetInt("room", 2);
+        ai.SendMessage("die", null);
+        Assert.Equal("bear_fight", Application.loadedLevelName);
+    }
 }
