@@ -161,4 +161,66 @@ public class AnimalTests : Scene
         ai.SendMessage("die", null);
         Assert.Equal("bear_fight", Application.loadedLevelName);
     }
+
+    [Theory]
+    [InlineData(typeof(polar_bear_ai_script), "bear")]
+    [InlineData(typeof(MooseBoss), "moose")]
+    public void BossFleesFromTheFirstSpearAndDiesInTheFinalChargeAfterTheSecond(System.Type kind, string tag)
+    {
+        PlayerPrefs.SetInt("pid", 21);
+        var man = Player(new Vector3(0, 0, 12));
+        var boss = Make(tag, Vector3.zero, tag);
+        foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) boss.AddComponent(t);
+        var ai = (MonoBehaviour)boss.GetComponent(kind);
+        SetDrops(ai);
+        kind.GetField("spear_stuck")?.SetValue(ai, PrefabT("loose spear", "spear2"));
+        Run(1);
+        Hit(boss, Spear(boss.transform.position));
+        Run(6);
+        Assert.Empty(Engine.errors);
+        Assert.Equal(0, PlayerPrefs.GetInt("bosskill"));
+        man.transform.position = boss.transform.position + new Vector3(0, 0, 12);
+        Run(2);
+        Hit(boss, Spear(boss.transform.position));
+        Run(8);
+        Assert.Empty(Engine.errors);
+        Assert.Equal(1, PlayerPrefs.GetInt("bosskill"));
+        Assert.NotEmpty(Named("skin(Clone)"));
+        Assert.Null(Application.loadedLevelName);
+        Run(10);
+        Assert.Equal("cut2", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void MammothsBringCalvesAfterTheFirstKillAndTheCutSceneAfterTheThird()
+    {
+        Player(new Vector3(0, 0, 100));
+        var managerObj = Make("mammoth manager", Vector3.zero);
+        var manager = Add<mammoth_manager>(managerObj);
+        manager.mam_pref = PrefabT("calf");
+        manager.start_song = new AudioClip("start song", 2);
+        manager.loop_song = new AudioClip("loop song", 1);
+        PlayerPrefs.SetInt("bosskill", 1);
+        var mammoth = Make("mammoth", new Vector3(0, 0, 10), "mammoth");
+        foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), typeof(wooly_ai_script) }) mammoth.AddComponent(t);
+        SetDrops(mammoth.GetComponent<wooly_ai_script>());
+        mammoth.GetComponent<wooly_ai_script>().sounds = new[] { new AudioClip("mammoth cry", 1) };
+        Engine.Step(0.1f);
+        Assert.Equal(3, PlayerPrefs.GetInt("room"));
+        Assert.Equal("start song", managerObj.audio.clip.name);
+        Hit(mammoth, Spear(mammoth.transform.position));
+        Run(4);
+        Assert.Empty(Engine.errors);
+        Assert.Equal(1, mammoth_manager.num_killed);
+        Assert.Equal(2, Named("calf(Clone)").Length);
+        Assert.Equal("loop song", managerObj.audio.clip.name);
+        Assert.True(managerObj.audio.isPlaying);
+
+        mammoth_manager.num_killed = 3;
+        Run(9.8f);
+        Assert.Equal(2, PlayerPrefs.GetInt("bosskill"));
+        Assert.Null(Application.loadedLevelName);
+        Run(0.4f);
+        Assert.Equal("cut3", Application.loadedLevelName);
+    }
 }
