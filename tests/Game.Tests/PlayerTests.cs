@@ -22,12 +22,19 @@ public class PlayerTests : Scene
             move.tut_fire = new Texture2D("tut_fire");
             simple_movement_script.step_snd = new AudioClip("step", 0.5f);
         }
-        pack = Add<backpack>(man);
+        pack = Pack(man);
+    }
+
+    // The coat as the player carries it, with placeholder prefabs, sound and pictures.
+    internal static backpack Pack(GameObject man)
+    {
+        var pack = Add<backpack>(man);
         pack.rag_prefab = Prefab("ragdoll");
         pack.coat_prefab = Prefab("coat", "cloak");
         pack.drop_snd = new AudioClip("drop", 0.5f);
         foreach (var f in typeof(backpack).GetFields().Where(f => f.FieldType == typeof(Texture) || f.FieldType == typeof(Texture2D)))
             f.SetValue(pack, new Texture2D(f.Name));
+        return pack;
     }
 
     static void Tap(string key, float dt = 0.1f)
@@ -189,12 +196,7 @@ public class PlayerUpkeepTests : Scene
             move.berryPickUpSound = new AudioClip("berry", 0.3f);
             move.tut_fire = new Texture2D("tut_fire");
         }
-        pack = Add<backpack>(man);
-        pack.rag_prefab = Prefab("ragdoll");
-        pack.coat_prefab = Prefab("coat", "cloak");
-        pack.drop_snd = new AudioClip("drop", 0.5f);
-        foreach (var f in typeof(backpack).GetFields().Where(f => f.FieldType == typeof(Texture) || f.FieldType == typeof(Texture2D)))
-            f.SetValue(pack, new Texture2D(f.Name));
+        pack = PlayerTests.Pack(man);
         Engine.Step(0.1f);
     }
 
