@@ -99,7 +99,8 @@ namespace Boo.Lang.Runtime
         // Null-aware: a destroyed engine object equals null.
         public static bool EqualityOperator(object lhs, object rhs)
         {
-            if (lhs is UnityEngine.Object || rhs is UnityEngine.Object) return (lhs as UnityEngine.Object) == (rhs as UnityEngine.Object) && (lhs == null || rhs == null || ReferenceEquals(lhs, rhs) || lhs is UnityEngine.Object && rhs is UnityEngine.Object);
+            if (lhs is UnityEngine.Object || rhs is UnityEngine.Object)
+                return (lhs == null || lhs is UnityEngine.Object) && (rhs == null || rhs is UnityEngine.Object) && (UnityEngine.Object)lhs == (UnityEngine.Object)rhs;
             if (lhs == null || rhs == null) return lhs == null && rhs == null;
             if (IsNumber(lhs) && IsNumber(rhs)) return Convert.ToDouble(lhs) == Convert.ToDouble(rhs);
             return lhs.Equals(rhs);
@@ -140,8 +141,9 @@ namespace Boo.Lang.Runtime
         {
             Type t = target as Type ?? target.GetType();
             BindingFlags flags = target is Type ? BindingFlags.Public | BindingFlags.Static : Members;
+            // Among the methods that fit, the one whose parameter types the arguments match exactly.
             MethodInfo m = t.GetMethods(flags).Where(x => x.Name == name && Fits(x, args))
-                .OrderBy(x => x.GetParameters().Count(p => !args[Array.IndexOf(x.GetParameters(), p)]?.GetType().Equals(p.ParameterType) ?? false)).FirstOrDefault()
+                .OrderByDescending(x => x.GetParameters().Where((p, i) => args[i]?.GetType() == p.ParameterType).Count()).FirstOrDefault()
                 ?? throw new MissingMethodException(t.Name, name);
             ParameterInfo[] ps = m.GetParameters();
             return m.Invoke(target is Type ? null : target, args.Select((a, i) => Coerce(a, ps[i].ParameterType)).ToArray());
