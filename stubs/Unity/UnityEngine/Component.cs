@@ -26,7 +26,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return owner.rigidbody; } }
         public ParticleSystem particleSystem { get { return owner.particleSystem; } }
         public GUITexture guiTexture { get { return owner.guiTexture; } }
-        public Camera camera { get { return owner.GetComponent<Camera>(); } }
     }
 
     public class Behaviour : Component

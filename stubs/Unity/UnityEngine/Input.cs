@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Escape, Space, Q, M, T, W, A, S, D }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {

@@ -12,7 +12,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { }
         public Texture2D(string name) : base(name) { }
     }
 
@@ -64,6 +63,5 @@ namespace UnityEngine
     {
         public Rect pixelInset;
         public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-        public Texture texture;
     }
 }

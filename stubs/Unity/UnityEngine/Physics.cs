@@ -13,7 +13,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
     }
 
     // What the host hands to OnCollisionEnter.
