@@ -125,7 +125,8 @@ public class seal_ai_script : MonoBehaviour
 			
 			if (state == 5) {
 				// The stuck spear becomes "spear2" so the player's trigger can collect it.
-				stuck_spear.tag = "spear2";
+				if (stuck_spear != null)
+					stuck_spear.tag = "spear2";
 				gameObject.tag = "none";
 				gameObject.collider.isTrigger = true;
 				Destroy(rigidbody);

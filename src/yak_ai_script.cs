@@ -140,7 +140,7 @@ if(sqrDistToOwner< 12500)
 		// The yak briefly turns to face the herd mate to read the wanted yaw, then restores its
 		// rotation. After this, curRot holds the wanted yaw and goalRot holds the present yaw.
 		var threatRotation5 = transform.rotation;
-		transform.forward = ((GameObject)yak_buddy).transform.forward;
+		if(yak_buddy is GameObject) transform.forward = ((GameObject)yak_buddy).transform.forward;
 		var curRot = transform.rotation.eulerAngles.y;
 		transform.rotation = threatRotation5;
 		var goalRot = transform.rotation.eulerAngles.y;

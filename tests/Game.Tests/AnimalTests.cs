@@ -118,6 +118,9 @@ public class AnimalTests : Scene
         Assert.Equal("none", penguin.tag);
         Assert.Equal("none", seal.tag);
         Assert.Equal(0, PlayerPrefs.GetInt("lifestage"));
+        Engine.Step(0.1f);
+        Assert.Empty(Engine.errors);
+        Assert.True(seal.collider.isTrigger);
     }
 
     [Theory]
@@ -160,6 +163,24 @@ public class AnimalTests : Scene
         PlayerPrefs.SetInt("room", 2);
         ai.SendMessage("die", null);
         Assert.Equal("bear_fight", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void AYakRunningWithItsHerdMateGoesOnRunningWhenTheMateDies()
+    {
+        Player(new Vector3(0, 0, -60));
+        Make("wolf", new Vector3(0, 0, -10), "wolf");
+        var first = Animal<yak_ai_script>("yak", Vector3.zero);
+        SetDrops(first.GetComponent<yak_ai_script>());
+        var mate = Animal<yak_ai_script>("yak", new Vector3(0, 0, 14));
+        var mateAi = mate.GetComponent<yak_ai_script>();
+        StepUntil(() => mateAi.state == 7);
+        Hit(first, Spear(first.transform.position));
+        StepUntil(() => first.GetComponent<yak_ai_script>().state == 6);
+        Vector3 at = mate.transform.position;
+        Engine.Steps(3, 0.1f);
+        Assert.Empty(Engine.errors);
+        Assert.True((mate.transform.position - at).magnitude > 0.5f);
     }
 
     [Theory]
