@@ -15,8 +15,9 @@ namespace UnityEngine
 
     public class Random
     {
-        static System.Random rng = new System.Random(0);
-        static int _seed;
+        // Seeded differently at each launch, as the engine does.
+        static int _seed = Environment.TickCount;
+        static System.Random rng = new System.Random(_seed);
         public static int seed { get { return _seed; } set { _seed = value; rng = new System.Random(value); } }
         // The top is left out.
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
