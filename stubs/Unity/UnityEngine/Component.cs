@@ -37,12 +37,10 @@ namespace UnityEngine
     public class Coroutine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly MonoBehaviour owner;
         internal object waitingOn;
         internal bool done;
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); yieldFrame = -1; }
-
-        internal int yieldFrame;
+        internal int yieldFrame = -1;
+        internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
         // Runs the routine until it yields something that is not yet over, or ends; a plain
         // yield waits for the next frame.
@@ -82,7 +80,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var c = new Coroutine(this, routine);
+            var c = new Coroutine(routine);
             coroutines.Add(c);
             c.Advance();
             return c;
