@@ -56,6 +56,7 @@ public class MooseBoss : MonoBehaviour
     {
 
         GameObject g = GameObject.FindGameObjectWithTag("Player");
+        if (g == null) return;
         Vector3 v = g.transform.position - transform.position;
         // The inspector value is overwritten with a squared distance, so 1700 means about 41.2
         // units.
@@ -203,7 +204,7 @@ public class MooseBoss : MonoBehaviour
             var y = transform.rotation.eulerAngles.y;
             transform.rotation = q;
             var ta = transform.rotation.eulerAngles.y;
-            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(ta, y, 90 * Time.deltaTime), -180, 180)) - RuntimeServices.UnboxSingle(cycle(ta, -180, 180)), -180, 180))) < 65)
+            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(ta, y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(ta, -180, 180)), -180, 180))) < 65)
             {
                 ram_speed += 0.01f;
             }

@@ -270,6 +270,7 @@ public class RamAiScript : MonoBehaviour
 		// Searching again here makes the alternating search above have no effect: the closest
 		// threat is found on every frame.
 		threat = FindClosestThreat(); 
+		if (threat == null) return;
 		object distance_vector = RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(threat, "transform"), "position"), transform.position); 
 		object distance_difference = UnityRuntimeServices.GetProperty(distance_vector, "sqrMagnitude"); 
 
@@ -375,7 +376,7 @@ public class RamAiScript : MonoBehaviour
 					animation.CrossFade("run"); 
 
 					//--- Too far from player - stop pursuing !
-					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", distance_difference, (sight_range + random_range))))
+					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", distance_difference, (scale * (sight_range + random_range)))))
 					{
 						state = 1; 
 					}
@@ -413,7 +414,7 @@ public class RamAiScript : MonoBehaviour
 					}
 
 					// -------- MAKE THE CHANGES
-					transform.rotation = Quaternion.Euler((float)0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2f) - ram_speed)) * Time.deltaTime))))), (float)0); 
+					transform.rotation = Quaternion.Euler((float)0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2.2f) - ram_speed)) * Time.deltaTime))))), (float)0); 
 
 					if (!drift)
 						transform.Translate(Vector3.forward * Time.deltaTime * 6f * ram_speed); 
@@ -497,9 +498,8 @@ public class RamAiScript : MonoBehaviour
 			float desiredRotation = transform.rotation.eulerAngles.y;
 			transform.rotation = oldRot;
 			float currentRotation = transform.rotation.eulerAngles.y;
-			// The dying run uses a 65 degree facing window and a real 90 deg/s step, unlike the
-			// 180 used in the states above.
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[] {cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(currentRotation, desiredRotation, 90 * Time.deltaTime), -180, 180), cycle(currentRotation, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), (float)(65))))
+			// The dying run uses a 65 degree facing window.
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[] {cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(currentRotation, desiredRotation, 180), -180, 180), cycle(currentRotation, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), (float)(65))))
 			{
 				ram_speed = ram_speed + 0.01f; 
 			}
@@ -691,6 +691,7 @@ public class RamAiScript : MonoBehaviour
 		object distance_vector = null;
 		object sqr_magnitude = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null) return null;
 
 		// Distances here are squared magnitudes, so 5000 covers about 70.7 units of real distance.
 		Vector3 min_distance_vector = player.transform.position - transform.position;

@@ -33,6 +33,7 @@ public class fox_ai_script : MonoBehaviour {
 		// Because sense flips every frame, the threat is refreshed on alternate frames and the
 		// previous one is reused in between.
 		sense = !sense; //Negating sense to swap sense to true or false
+		if (this.threat == null) return;
 
 		Vector3 vectorToThreat = this.threat.transform.position - this.transform.position; 
 		// This overwrites the public field with a squared distance, so values set in the inspector
@@ -140,7 +141,7 @@ public class fox_ai_script : MonoBehaviour {
 				this.gameObject.collider.isTrigger = true;
 				Destroy(this.rigidbody);
 			}
-		} else {
+		} else if (state != 5) {
 			state = 0;
 			animation.CrossFade ("idle_fox");
 		}
@@ -148,9 +149,8 @@ public class fox_ai_script : MonoBehaviour {
 
 
 	void OnCollisionEnter(Collision other) {
-		// Because the check excludes state 6, a spear keeps hitting while dead (state 5), spawning
-		// another skin and spear each time.
-		if (other.gameObject.tag == "spear" && this.state != 6) {
+		// The state check makes only the first lethal hit count.
+		if (other.gameObject.tag == "spear" && this.state != 5) {
 			state = 5;
 			Instantiate (skin, this.transform.position + new Vector3(0,5,0), Quaternion.identity);
 			stuck_spear = (Transform) Instantiate (spear_parent,
@@ -171,6 +171,7 @@ public class fox_ai_script : MonoBehaviour {
 		GameObject closest = null;
 
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null) return null;
 		Vector3 vectorToPlayer = player.transform.position - transform.position; 
 		float distance = vectorToPlayer.sqrMagnitude;
 

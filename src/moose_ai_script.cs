@@ -44,6 +44,7 @@ public class moose_ai_script : MonoBehaviour
 	public virtual void Update()
 	{
 		threat = FindClosestThreat();
+		if (threat == null) return;
 		Vector3 angle_x = ((GameObject)threat).transform.position - transform.position;
 		// Squared distance to the player; the range fields are compared against this squared value
 		// as they stand, and 2500 means within 50 units.
@@ -140,9 +141,9 @@ public class moose_ai_script : MonoBehaviour
 					{
 						ram_speed = 2.3f;
 					}
-					// Turn rate falls as speed rises, e.g. ram_speed 0.8 gives 50 * 1.2 = 60
+					// Turn rate falls as speed rises, e.g. ram_speed 0.8 gives 50 * 1.5 = 75
 					// degrees per second.
-					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(angle_fix,target_angle,50 * (2 - ram_speed) * Time.deltaTime)),0);
+					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(angle_fix,target_angle,50 * (2.3f - ram_speed) * Time.deltaTime)),0);
 					if (!drift)
 					{
 						transform.Translate(Vector3.forward * Time.deltaTime * 6 * ram_speed);
@@ -193,7 +194,7 @@ public class moose_ai_script : MonoBehaviour
 			var target_angle3 = transform.rotation.eulerAngles.y;
 			transform.rotation = Q3;
 			var angle_fix3 = transform.rotation.eulerAngles.y;
-			if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(angle_fix3,target_angle3,60 * Time.deltaTime),-180,180)) - System.Convert.ToSingle(cycle(angle_fix3,-180,180)),-180,180))) < 65)
+			if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(angle_fix3,target_angle3,180),-180,180)) - System.Convert.ToSingle(cycle(angle_fix3,-180,180)),-180,180))) < 65)
 			{
 				ram_speed += 0.01f;
 			}

@@ -55,6 +55,8 @@ public class penguin_ai_script : MonoBehaviour
 			threat = FindClosestThreat();
 
 		sense = !sense;
+		if (threat == null)
+			return;
 
 		distance_to_threat = (threat.transform.position - this.transform.position).sqrMagnitude;
 
@@ -132,7 +134,7 @@ public class penguin_ai_script : MonoBehaviour
 				UnityEngine.Object.Destroy(this.rigidbody);
 			} 
 		}
-		else
+		else if (state != 5)
 		{
 			//if distance from the threat is too large, idle
 			state = 0;
@@ -189,6 +191,8 @@ public class penguin_ai_script : MonoBehaviour
 		object diff = null; 
 		object curDistance = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null)
+			return null;
 		float player_distance = (player.transform.position - this.transform.position).sqrMagnitude;
 		GameObject closest = player;
 		// Predators are checked only when the player is within a squared distance of 2200, about

@@ -52,6 +52,7 @@ print(w2.error);
  }
 public virtual void  Update (){
 threat= FindClosestThreat();
+if(threat == null) return;
 var distance_vector_squared = ((GameObject)threat).transform.position - transform.position;
 var distance_squared= distance_vector_squared.sqrMagnitude;
 if(state == 10) {
@@ -159,7 +160,7 @@ transform.LookAt(((GameObject)threat).transform.position);
 var angle_1= transform.rotation.eulerAngles.y;
 transform.rotation= old_rotation_1;
 var target_1= transform.rotation.eulerAngles.y;
-if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(target_1, angle_1, 90 * Time.deltaTime), -180, 180), cycle(target_1, -180, 180)), -180, 180))) < 65) {
+if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(target_1, angle_1, 180), -180, 180), cycle(target_1, -180, 180)), -180, 180))) < 65) {
 ram_speed += 0.01f;
 } else {
 ram_speed -= 0.01f;
@@ -268,6 +269,7 @@ Application.LoadLevel("wooly_fight");
 public virtual GameObject FindClosestThreat (){
 var closest_distance= Mathf.Infinity;
 var player= GameObject.FindGameObjectWithTag("Player");
+if(player == null) return null;
 // Overwrites the public field every frame with a squared distance.
 distance_to_guy= (player.transform.position - transform.position).sqrMagnitude;
 var enemies= GameObject.FindGameObjectsWithTag("seal");

@@ -57,6 +57,7 @@ public class seal_ai_script : MonoBehaviour
 		// against the last threat found.
 		if (sense == true) threat = FindClosestThreat ();
 		sense = !sense;
+		if (threat == null) return;
 		// Squared distance: 2000 is about 44.7 units.
 		distance_to_threat = (threat.transform.position - transform.position).sqrMagnitude;
 		
@@ -131,7 +132,7 @@ public class seal_ai_script : MonoBehaviour
 				gameObject.collider.isTrigger = true;
 				Destroy(rigidbody);
 			}
-		} else {
+		} else if (state != 5) {
 			state = 0;	
 			animation.CrossFade("Idle");
 		}
@@ -205,6 +206,7 @@ public class seal_ai_script : MonoBehaviour
 		Vector3 distance;	
 		GameObject targetObject = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null) return null;
 		// Beyond about 47 units (squared 2200) the predator search is skipped and the player is
 		// the threat.
 		if ((player.transform.position - transform.position).sqrMagnitude > 2200){

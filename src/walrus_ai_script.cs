@@ -81,6 +81,7 @@ public class walrus_ai_script : MonoBehaviour
 	public virtual void Update()
 	{
 		threat = FindClosestThreat();
+		if (threat == null) return;
 		// Ranges are compared against the squared distance, so sight_range 200 means about 14
 		// world units, not 200.
 		object key = RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(threat, "transform"), "position"), transform.position);
@@ -223,9 +224,9 @@ public class walrus_ai_script : MonoBehaviour
 						ram_speed = 2.2f;
 					}
 
-					// Turn rate falls as speed rises: at 0.8 it is 60 degrees per second, at 2.2
-					// it is -10, which turns the walrus away from the target.
-					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2 - ram_speed) * Time.deltaTime)), 0);
+					// Turn rate falls as speed rises: at 0.8 it is 70 degrees per second, at 2.2
+					// it is 0.
+					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2.2f - ram_speed) * Time.deltaTime)), 0);
 					transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * ram_speed);
 				}
 			}
@@ -284,9 +285,8 @@ public class walrus_ai_script : MonoBehaviour
 			transform.rotation = oldRot;
 			float oldY;
 			oldY = transform.rotation.eulerAngles.y;
-			// Same steering as the charge, but tested after one frame of turning at 90 degrees per
-			// second and with a 65 degree margin.
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 90 * Time.deltaTime), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 65)))
+			// Same steering as the charge, but with a 65 degree margin.
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 180), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 65)))
 			{
 				ram_speed += 0.01f;
 			}
@@ -465,6 +465,7 @@ public class walrus_ai_script : MonoBehaviour
 		object currentDist = null;
 		GameObject closest = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null) return null;
 		Vector3 diff = player.transform.position - transform.position;
 		distance_to_guy = diff.sqrMagnitude;
 		// The player is returned at once if farther than squared distance 2200, so animals matter

@@ -57,6 +57,7 @@ public class wolf_ai_script : MonoBehaviour
 			threat = FindClosestThreat();
 		}
 		sense = !sense;
+		if (threat == null) return;
 		// This is a squared distance, and every range below is compared against it.
 		distance_to_man = (threat.transform.position - transform.position).sqrMagnitude;
 		// When the threat is 3000 squared units away or farther, the wolf does nothing at all.
@@ -226,7 +227,7 @@ public class wolf_ai_script : MonoBehaviour
 				{
 					state = 0;
 				}
-				if (!(distanceToWolf() > 0.8f * sight_range))
+				if (!(distanceToWolf() > 0.8f * attack_range))
 				{
 					state = 0;
 				}
@@ -249,6 +250,7 @@ public class wolf_ai_script : MonoBehaviour
 		object rhs = null;
 		object result = null;
 		GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
+		if (gameObject == null) return null;
 		float sqrMagnitude = (gameObject.transform.position - transform.position).sqrMagnitude;
 		// Beyond 2200 squared units the player is returned at once. Nearer than that, a moose or
 		// dog wins only if it is closer than the player.

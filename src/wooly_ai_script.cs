@@ -40,6 +40,7 @@ public class wooly_ai_script : MonoBehaviour
 	public void Update()
 	{
 		threat = FindClosestThreat();
+		if (threat == null) return;
 		// sqrMagnitude is squared distance, so the 600 test below means within about 24.5 units
 		// (24.5² ≈ 600).
 		Vector3 thinger = (Vector3)(((object)threat).GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(((object)threat).GetType().GetProperty("transform").GetValue(threat, null), null) - transform.position;
@@ -155,7 +156,7 @@ public class wooly_ai_script : MonoBehaviour
 
 	public void OnCollisionEnter(Collision other)
 	{
-		if ((other.gameObject.tag == "spear") && (state != 6))
+		if ((other.gameObject.tag == "spear") && (state == 2))
 		{
 			StartCoroutine(sendEventID(15));
 			state = 3;

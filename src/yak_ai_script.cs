@@ -93,6 +93,7 @@ if(sense)
 	}
 	
     threat = FindClosestThreat();
+	if (threat == null) return;
 	
 	var sqrDistToOwner = (threat.transform.position - transform.position).sqrMagnitude;
 
@@ -194,7 +195,7 @@ if(sqrDistToOwner< 12500)
 		else
 		{
 			animation.CrossFade("run");
-			if (sqrDistToOwner>= (sight_range +random_range))
+			if (sqrDistToOwner>= scale*(sight_range +random_range))
 			  state = 1;
 		var threatRotation2 = transform.rotation;
 		transform.LookAt(threat.transform.position);
@@ -207,7 +208,7 @@ if(sqrDistToOwner< 12500)
 			ram_speed = scale*.8f;
 		else if(ram_speed> scale*2.2f)
 			ram_speed = scale*2.2f;
-		transform.rotation= Quaternion.Euler(0, angle_rotate(goalRot, curRot, 50*(scale*2.0f-ram_speed)* Time.deltaTime), 0);
+		transform.rotation= Quaternion.Euler(0, angle_rotate(goalRot, curRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
 		if(!drift)
 		transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
 		else
@@ -264,7 +265,7 @@ if (state == 3)
 	var curRotx = transform.rotation.eulerAngles.y;
 	transform.rotation = threatRotation3;
 	var goalRotx = transform.rotation.eulerAngles.y;
-	if(Mathf.Abs(cycle(cycle(angle_rotate(goalRotx, curRotx, 90*Time.deltaTime), -180, 180)- cycle( goalRotx, -180, 180), -180, 180))< 65) ram_speed+= .01f;
+	if(Mathf.Abs(cycle(cycle(angle_rotate(goalRotx, curRotx, 180), -180, 180)- cycle( goalRotx, -180, 180), -180, 180))< 65) ram_speed+= .01f;
 	else ram_speed-= .01f;
 	if(ram_speed<scale*.8f)
 		ram_speed = scale*.8f;
@@ -413,6 +414,7 @@ public GameObject FindClosestThreat () {
 	float dest2;
 	GameObject closest2=null;
 	GameObject mainCharacter = GameObject.FindGameObjectWithTag ("Player");
+	if (mainCharacter == null) return null;
 	Vector3 curThreat = mainCharacter.transform.position - transform.position;
 	distance_to_guy = curThreat.sqrMagnitude;
 	// With the player beyond a squared distance of 5000 (about 71 units), the player is returned

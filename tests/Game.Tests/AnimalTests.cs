@@ -70,6 +70,12 @@ public class AnimalTests : Scene
         Assert.Equal("none", foxObj.tag);
         Assert.True(foxObj.collider.isTrigger);
         Assert.Null(foxObj.rigidbody);
+
+        man.transform.position = foxObj.transform.position + new Vector3(0, 0, 60);
+        Engine.Steps(2, 0.1f);
+        Assert.Equal(5, fox.state);
+        Hit(foxObj, Spear(foxObj.transform.position));
+        Assert.Single(Named("skin(Clone)"));
     }
 
     [Fact]
@@ -93,6 +99,9 @@ public class AnimalTests : Scene
         int meat = seal.transform.localScale.x > 1.2f ? 2 : 1;
         Assert.Equal(1 + meat, Named("meat(Clone)").Length);
         StepUntil(() => Received(3));
+        Hit(penguin, Spear(Vector3.zero));
+        Hit(seal, Spear(Vector3.zero));
+        Assert.Equal(1 + meat, Named("meat(Clone)").Length);
     }
 
     [Fact]
@@ -160,9 +169,28 @@ public class AnimalTests : Scene
         Engine.Step(0.1f);
         Assert.False(man);
         Assert.Single(Named("ragdoll(Clone)"));
+        Engine.Steps(2, 0.1f);
+        Assert.Empty(Engine.errors);
         PlayerPrefs.SetInt("room", 2);
         ai.SendMessage("die", null);
         Assert.Equal("bear_fight", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ARamChargingAtTopSpeedNeverTurnsAwayFromThePlayer()
+    {
+        var man = Player(new Vector3(0, 0, 5));
+        var ram = Animal<RamAiScript>("ram", Vector3.zero);
+        for (int i = 0; i < 250; i++)
+        {
+            man.transform.position = ram.transform.position + ram.transform.forward * 5;
+            Engine.Step(0.1f);
+        }
+        Assert.Equal(2, ram.GetComponent<RamAiScript>().state);
+        float before = Yaw(ram);
+        man.transform.position = ram.transform.position + Quaternion.Euler(0, 30, 0) * ram.transform.forward * 5;
+        Engine.Step(0.1f);
+        Assert.InRange((Yaw(ram) - before + 540) % 360 - 180, 0, 30);
     }
 
     [Fact]
@@ -190,11 +218,15 @@ public class AnimalTests : Scene
     {
         PlayerPrefs.SetInt("pid", 21);
         var man = Player(new Vector3(0, 0, 12));
-        var boss = Make(tag, Vector3.zero, tag);
-        foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) boss.AddComponent(t);
-        var ai = (MonoBehaviour)boss.GetComponent(kind);
-        SetDrops(ai);
-        kind.GetField("spear_stuck")?.SetValue(ai, PrefabT("loose spear", "spear2"));
+        GameObject Boss()
+        {
+            var go = Make(tag, Vector3.zero, tag);
+            foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) go.AddComponent(t);
+            SetDrops((MonoBehaviour)go.GetComponent(kind));
+            kind.GetField("spear_stuck")?.SetValue(go.GetComponent(kind), PrefabT("loose spear", "spear2"));
+            return go;
+        }
+        var boss = Boss();
         Run(1);
         Hit(boss, Spear(boss.transform.position));
         Run(6);
@@ -210,6 +242,11 @@ public class AnimalTests : Scene
         Assert.Null(Application.loadedLevelName);
         Run(10);
         Assert.Equal("cut2", Application.loadedLevelName);
+
+        Hit(Boss(), man);
+        Engine.Steps(2, 0.1f);
+        Assert.False(man);
+        Assert.Empty(Engine.errors);
     }
 
     [Fact]
@@ -229,6 +266,7 @@ public class AnimalTests : Scene
         Engine.Step(0.1f);
         Assert.Equal(3, PlayerPrefs.GetInt("room"));
         Assert.Equal("start song", managerObj.audio.clip.name);
+        Hit(mammoth, Spear(mammoth.transform.position));
         Hit(mammoth, Spear(mammoth.transform.position));
         Run(4);
         Assert.Empty(Engine.errors);
