@@ -299,7 +299,7 @@ public class biomeGenerator : MonoBehaviour {
 				});
 				// When every type is removed, the cell keeps the enum's default type.
 				if(list3.Count > 0)
-				eBiomeTypes = list3[UnityEngine.Random.Range(0, list3.Count - 1)];
+				eBiomeTypes = list3[UnityEngine.Random.Range(0, list3.Count)];
 				biomes[j, i] = new Biome(eBiomeTypes, vector2);
 			}
 		}
@@ -338,14 +338,15 @@ public class biomeGenerator : MonoBehaviour {
 				return o.weight;
 			}).Sum();
 			// This is the same weighted walk as for objects. A template with no enemies, such as
-			// Village, makes First throw.
+			// Village, places no spawner.
 			rand = UnityEngine.Random.Range(0, num6);
-			biomeEnemy = template.enemies.First(delegate(BiomeEnemy o) {
+			biomeEnemy = template.enemies.FirstOrDefault(delegate(BiomeEnemy o) {
 				if(rand < o.weight)
 				return true;
 				rand -= o.weight;
 				return false;
 			});
+			if(biomeEnemy != null)
 			this.spawners.Add(new KeyValuePair<EEnemyTypes, Vector2>(biomeEnemy.enemyType, validPlacementPosition));
 		}
 	}
@@ -409,10 +410,10 @@ public class biomeGenerator : MonoBehaviour {
 		});
 		// Only the three nearest cells are kept, so the grid needs at least three cells.
 		list = list.GetRange(0, 3);
-		// The three cells are weighted by their distance to the point, not by closeness. For
-		// distances 10, 20 and 30 the total is 60, and the first cell is chosen when the draw is
-		// at most 10, which is 1 chance in 6.
-		IEnumerable<KeyValuePair<int, float>> source = list.Select((System.Func<int, KeyValuePair<int, float>>)((b) => new KeyValuePair<int, float>(b, Math.Abs(Vector2.Distance(biomeGenerator.biomes[b % this.biomeRows, b / this.biomeRows].position, position)))));
+		// The three cells are weighted by closeness, the inverse of their distance to the point.
+		// For distances 10, 20 and 30 the weights are 6, 3 and 2 sixtieths, so the first cell is
+		// chosen 6 times in 11.
+		IEnumerable<KeyValuePair<int, float>> source = list.Select((System.Func<int, KeyValuePair<int, float>>)((b) => new KeyValuePair<int, float>(b, 1 / Math.Abs(Vector2.Distance(biomeGenerator.biomes[b % this.biomeRows, b / this.biomeRows].position, position)))));
 		float num = source.Select((System.Func<KeyValuePair<int, float>, float>)(b => b.Value)).Sum();
 		float num2 = UnityEngine.Random.Range((float)0, num);
 		int key = source.First(delegate(KeyValuePair<int, float> b) {

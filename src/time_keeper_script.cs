@@ -47,8 +47,8 @@ public class time_keeper_script : MonoBehaviour
 			RuntimeServices.SetProperty(component.GetComponent("alert"), "splash_texture", tut_map);
 		}
 		dt -= Time.deltaTime;
-		// For the last 45 seconds of a cycle, lights dim, cold rises 5% and snow thickens on every
-		// frame. The effect therefore grows with frame rate.
+		// For the last 45 seconds of a cycle, lights dim and snow thickens on every frame, so that
+		// effect grows with frame rate; cold rises 5% a second.
 		if (dt < 45f)
 		{
 			int num = 0;
@@ -59,7 +59,7 @@ public class time_keeper_script : MonoBehaviour
 				array[num].gameObject.light.intensity /= 1.001f;
 				num++;
 			}
-			backpack.cold_factor *= 1.05f;
+			backpack.cold_factor *= Mathf.Pow(1.05f, Time.deltaTime);
 			particleSystem.emissionRate *= 1.002f;
 			RenderSettings.fogEndDistance /= 1.001f;
 		}
@@ -80,7 +80,7 @@ public class time_keeper_script : MonoBehaviour
 				array2[num3].gameObject.light.intensity *= 1.001f;
 				num3++;
 			}
-			backpack.cold_factor /= 1.05f;
+			backpack.cold_factor /= Mathf.Pow(1.05f, Time.deltaTime);
 			particleSystem.emissionRate /= 1.002f;
 			RenderSettings.fogEndDistance *= 1.001f;
 		}

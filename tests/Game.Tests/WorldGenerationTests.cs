@@ -52,6 +52,7 @@ public class WorldGenerationTests : Scene
         Assert.InRange(Named("rock(Clone)").Length, 3 * rocks, 8 * rocks);
         Assert.Equal(gen.spawners.Count(s => s.Key == EEnemyTypes.Fox), Named("foxspawner(Clone)").Length);
         Assert.Contains(gen.objects, o => o.Key != EObjectTypes.BushDead && o.Key != EObjectTypes.Rocks1);
+        Assert.Contains(biomeGenerator.biomes.Cast<Biome>(), b => b.biomeType == EBiomeTypes.Village);
         int glaciers = biomeGenerator.biomes.Cast<Biome>().Count(b => b.biomeType == EBiomeTypes.Glacier);
         Assert.Equal(glaciers, Named("glacier(Clone)").Length);
         Assert.Single(Named("snow(Clone)"));
@@ -65,6 +66,17 @@ public class WorldGenerationTests : Scene
         Run(4);
         Assert.Equal(cold[cell.biomeType], backpack.cold_factor);
         Assert.True(Named("snow(Clone)").Length >= 2);
+    }
+
+    [Fact]
+    public void PlacedObjectsMostlyComeFromTheirNearestCell()
+    {
+        var gen = Generator(42);
+        gen.numObjects = 300;
+        Engine.Steps(5, 0.1f);
+        Biome Nearest(Vector2 p) { return biomeGenerator.biomes.Cast<Biome>().OrderBy(b => Vector2.Distance(b.position, p)).First(); }
+        int matching = gen.objects.Count(o => gen.biomeTemplateDictionary.First(t => t.type == Nearest(o.Value).biomeType).objects.Any(x => x.objectType == o.Key));
+        Assert.True(matching > 180, matching + " of 300");
     }
 
     [Fact]

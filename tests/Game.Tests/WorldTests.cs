@@ -73,6 +73,10 @@ public class WorldTests : Scene
         Assert.Equal(1f, lamp.intensity, 2);
         Assert.InRange(backpack.cold_factor, 1f, 1.2f);
         Assert.Equal(10f, snow.emissionRate, 0);
+
+        // A whole dusk and dawn at 60 frames a second bring the cold back too.
+        Run(600, 1 / 60f);
+        Assert.InRange(backpack.cold_factor, 1f, 1.2f);
     }
 
     [Fact]
