@@ -108,7 +108,7 @@ public class simple_movement_script : MonoBehaviour
 			throwing = false;
 			spear = false;
 			can_move = true;
-			Transform spear_thrown = Instantiate(spear_prefab, transform.position + new Vector3(0, 1, 0), Quaternion.identity) as Transform;
+			GameObject spear_thrown = Instantiate(spear_prefab, transform.position + new Vector3(0, 1, 0), Quaternion.identity) as GameObject;
 			if (spear_thrown) Physics.IgnoreCollision(spear_thrown.collider, collider); 
 		}
 	}
