@@ -5,9 +5,12 @@ public class alert : MonoBehaviour
 {
     public Texture splash_texture;
     public float time_alive;
-    public virtual void OnGUI()
+    public virtual void Update()
     {
         time_alive = time_alive + Time.deltaTime;
+    }
+    public virtual void OnGUI()
+    {
         // The pop-up can't be dismissed for its first 10 seconds; after that, any click or key
         // press closes it.
         if (time_alive>10)

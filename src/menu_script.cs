@@ -95,6 +95,9 @@ public class menu_script : MonoBehaviour {
 	}
 	
 	void OnGUI () {
+	// Draw the background image
+		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), bg_texture, ScaleMode.StretchToFill, true, 10f);
+		
 		if (!current) {
 			GUI.skin.button.fontSize = 20;
 			// This shows only when the version check returned something other than "7".
@@ -102,9 +105,6 @@ public class menu_script : MonoBehaviour {
 				Application.OpenURL("http://studio.example/iktsua");
 			}
 		}
-	
-	// Draw the background image
-		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), bg_texture, ScaleMode.StretchToFill, true, 10f);
 		
 	// New Game
 		if(GUI.Button (new Rect((Screen.width*0.18f),(Screen.height*0.215f), (Screen.width*0.091f), (Screen.height*0.1f)), " ", GUIStyle.none)) {

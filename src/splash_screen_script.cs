@@ -13,12 +13,11 @@ public class splash_screen_script : MonoBehaviour
 
     public virtual void Update()
     {
-
+        this.time_alive += Time.deltaTime;
     }
 
     public virtual void OnGUI()
     {
-        this.time_alive += Time.deltaTime;
         // For the first 10 seconds input is ignored, so the splash cannot be skipped early.
         if (this.time_alive > 10f)
         {

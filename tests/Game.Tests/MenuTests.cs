@@ -49,6 +49,7 @@ public class MenuTests : Scene
         Assert.False(menu.current);
         Engine.Step(0.02f);
         Assert.Contains(GUI.drawn, d => d.text != null && d.text.Contains("outdated build"));
+        Assert.True(GUI.drawn.FindIndex(d => d.texture == menu.bg_texture) < GUI.drawn.FindIndex(d => d.text != null && d.text.Contains("outdated build")));
         Click(0, 0, 1, 0.1f);
         Assert.Equal("http://studio.example/iktsua", Application.urlOpened);
     }
