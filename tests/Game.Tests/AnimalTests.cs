@@ -21,11 +21,21 @@ public class AnimalTests : Scene
         foreach (var f in ai.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
         {
             object drop = f.Name == "rag_prefab" ? Prefab("ragdoll") : f.Name == "spear_parent" ? Prefab("stuck spear", "spear") :
+                f.Name == "spear_stuck" ? Prefab("loose spear", "spear2") :
                 f.Name == "skin" || f.Name == "meat" ? (object)Prefab(f.Name, f.Name) : null;
             if (drop == null) continue;
             if (f.FieldType == typeof(Transform)) f.SetValue(ai, ((GameObject)drop).transform);
             else if (f.FieldType == typeof(GameObject)) f.SetValue(ai, drop);
         }
+    }
+
+    // A beast or boss of the given kind at the origin, with its drops.
+    static GameObject Beast(System.Type kind, string tag)
+    {
+        var go = Make(tag, Vector3.zero, tag);
+        foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) go.AddComponent(t);
+        SetDrops((MonoBehaviour)go.GetComponent(kind));
+        return go;
     }
 
     static GameObject Spear(Vector3 at) { return Make("spear", at, "spear"); }
@@ -142,14 +152,7 @@ public class AnimalTests : Scene
     {
         PlayerPrefs.SetInt("pid", 2);
         var man = Player(new Vector3(0, 0, 7));
-        GameObject Beast()
-        {
-            var go = Make(tag, Vector3.zero, tag);
-            foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) go.AddComponent(t);
-            SetDrops((MonoBehaviour)go.GetComponent(kind));
-            return go;
-        }
-        var beast = Beast();
+        var beast = Beast(kind, tag);
         var ai = (MonoBehaviour)beast.GetComponent(kind);
         beast.transform.rotation = Quaternion.Euler(0, 90, 0);
         Run(0.5f);
@@ -165,7 +168,7 @@ public class AnimalTests : Scene
         Assert.Empty(Named("ragdoll(Clone)"));
 
         Engine.Step(0.1f);
-        Hit(Beast(), man);
+        Hit(Beast(kind, tag), man);
         Engine.Step(0.1f);
         Assert.False(man);
         Assert.Single(Named("ragdoll(Clone)"));
@@ -218,15 +221,7 @@ public class AnimalTests : Scene
     {
         PlayerPrefs.SetInt("pid", 21);
         var man = Player(new Vector3(0, 0, 12));
-        GameObject Boss()
-        {
-            var go = Make(tag, Vector3.zero, tag);
-            foreach (var t in new[] { typeof(Animation), typeof(AudioSource), typeof(Collider), typeof(Rigidbody), kind }) go.AddComponent(t);
-            SetDrops((MonoBehaviour)go.GetComponent(kind));
-            kind.GetField("spear_stuck")?.SetValue(go.GetComponent(kind), PrefabT("loose spear", "spear2"));
-            return go;
-        }
-        var boss = Boss();
+        var boss = Beast(kind, tag);
         Run(1);
         Hit(boss, Spear(boss.transform.position));
         Run(6);
@@ -243,7 +238,7 @@ public class AnimalTests : Scene
         Run(10);
         Assert.Equal("cut2", Application.loadedLevelName);
 
-        Hit(Boss(), man);
+        Hit(Beast(kind, tag), man);
         Engine.Steps(2, 0.1f);
         Assert.False(man);
         Assert.Empty(Engine.errors);
