@@ -79,31 +79,31 @@ public class biomeGenerator : MonoBehaviour {
 		GUI.depth = 0;
 		// The loading image covers the screen until generation has finished.
 		if(this.generated != 6)
-		GUI.DrawTexture(new Rect((float)0, (float)0, (float)Screen.width, (float)Screen.height), this.load_texture, ScaleMode.StretchToFill, true, 10f);
+		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), this.load_texture, ScaleMode.StretchToFill, true, 10f);
 	}
 	
 	public virtual void Update() {
 		int i;
 		int j;
-		double num;
-		int num2;
-		Transform transform;
-		float num3;
-		Vector3 vector;
-		Transform transform2;
-		Transform transform3;
-		KeyValuePair<EObjectTypes, Vector2> item;
+		double treeCount;
+		int treeIndex;
+		Transform tree;
+		float extraScale;
+		Vector3 treeScale;
+		Transform babyTree;
+		Transform smallerBabyTree;
+		KeyValuePair<EObjectTypes, Vector2> objectItem;
 		BiomeObjectMapItem biomeObjectMapItem;
-		double num4;
-		int num5;
-		Transform transform4;
-		IEnumerator enumerator;
-		KeyValuePair<EEnemyTypes, Vector2> item2;
+		double rockCount;
+		int rockIndex;
+		Transform rock;
+		IEnumerator objectEnumerator;
+		KeyValuePair<EEnemyTypes, Vector2> spawnerItem;
 		BiomeEnemyMapItem biomeEnemyMapItem;
-		IEnumerator enumerator2;
-		Biome biome;
-		float num6;
-		Vector2 vector2;
+		IEnumerator spawnerEnumerator;
+		Biome nearestBiome;
+		float nearestSqrDistance;
+		Vector2 toCell;
 		// generated counts frames up to 6. Generation waits for frame 5 so the loading image is
 		// drawn first. Reaching 6 removes the overlay and starts the snowfall.
 		if(this.generated != 6)
@@ -113,75 +113,75 @@ public class biomeGenerator : MonoBehaviour {
 				for(j = -1; (j < 4); j++) {
 					// This lays out a 4 by 5 block of terrain tiles 1600 apart, starting at -1600
 					// on both axes.
-					UnityEngine.Object.Instantiate((UnityEngine.Object)this.terrain_prefab, new Vector3((float)(i * 1600), (float)1, (float)(j * 1600)), Quaternion.Euler((float)-90, (float)180, (float)0));
+					UnityEngine.Object.Instantiate(this.terrain_prefab, new Vector3(i * 1600, 1, j * 1600), Quaternion.Euler(-90, 180, 0));
 				}
 			}
 			this.GenerateBiomeGrid();
 			for(i = 0; (i < 8); i++) {
 				for(j = 0; (j < 8); j++) {
 					if(biomes[i, j].biomeType == EBiomeTypes.Glacier)
-					UnityEngine.Object.Instantiate((UnityEngine.Object)this.glacier_prefab, new Vector3(biomes[i, j].position.x, (float)0, biomes[i, j].position.y), Quaternion.Euler((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
+					UnityEngine.Object.Instantiate(this.glacier_prefab, new Vector3(biomes[i, j].position.x, 0, biomes[i, j].position.y), Quaternion.Euler(0, UnityEngine.Random.Range(0, 360), 0));
 					if(biomes[i, j].biomeType == EBiomeTypes.Tundra) {
 						// Tundra trees thin out as y grows. The integer Range gives 8 to 13, so at
 						// y=0 there are 8 to 13 trees, at y=2050 half that, and at y=4100 or
 						// beyond there are none.
-						num = (1 - (biomes[i, j].position.y / 4100)) * System.Math.Round((double)UnityEngine.Random.Range(8, 14));
-						for(num2 = 0; (num2 < num); num2++) {
-							transform = (Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)this.treefab, new Vector3(biomes[i, j].position.x + UnityEngine.Random.Range(0, 200), (float)100, biomes[i, j].position.y + UnityEngine.Random.Range(0, 200)), Quaternion.Euler((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
-							num3 = UnityEngine.Random.Range(0.4f, 2.6f);
+						treeCount = (1 - (biomes[i, j].position.y / 4100)) * System.Math.Round((double)UnityEngine.Random.Range(8, 14));
+						for(treeIndex = 0; (treeIndex < treeCount); treeIndex++) {
+							tree = (Transform)UnityEngine.Object.Instantiate(this.treefab, new Vector3(biomes[i, j].position.x + UnityEngine.Random.Range(0, 200), 100, biomes[i, j].position.y + UnityEngine.Random.Range(0, 200)), Quaternion.Euler(0, UnityEngine.Random.Range(0, 360), 0));
+							extraScale = UnityEngine.Random.Range(0.4f, 2.6f);
 							// The random value is added to the prefab scale, not multiplied. A
 							// prefab scale of 1 becomes 1.4 to 3.6.
-							transform.transform.localScale = (transform.transform.localScale + new Vector3(num3, num3, num3));
-							vector = new Vector3(transform.transform.localScale.x, transform.transform.localScale.y, transform.transform.localScale.z);
+							tree.transform.localScale = (tree.transform.localScale + new Vector3(extraScale, extraScale, extraScale));
+							treeScale = new Vector3(tree.transform.localScale.x, tree.transform.localScale.y, tree.transform.localScale.z);
 							// A tree whose added scale is over 2 gets two smaller trees nearby, at
 							// 1/2.5 and 1/3 of its scale.
-							if(num3 > 2) {
-								transform2 = (Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)this.baby_treefab, new Vector3(transform.transform.position.x + UnityEngine.Random.Range(4, 10), 100, transform.transform.position.z + UnityEngine.Random.Range(4, 10)), Quaternion.Euler((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
-								transform2.transform.localScale = (vector / 2.5f);
-								transform3 = (Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)this.baby_treefab, new Vector3(transform.transform.position.x + UnityEngine.Random.Range(4, 10), 100, transform.transform.position.z + UnityEngine.Random.Range(4, 10)), Quaternion.Euler((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
-								transform3.transform.localScale = (vector / 3);
+							if(extraScale > 2) {
+								babyTree = (Transform)UnityEngine.Object.Instantiate(this.baby_treefab, new Vector3(tree.transform.position.x + UnityEngine.Random.Range(4, 10), 100, tree.transform.position.z + UnityEngine.Random.Range(4, 10)), Quaternion.Euler(0, UnityEngine.Random.Range(0, 360), 0));
+								babyTree.transform.localScale = (treeScale / 2.5f);
+								smallerBabyTree = (Transform)UnityEngine.Object.Instantiate(this.baby_treefab, new Vector3(tree.transform.position.x + UnityEngine.Random.Range(4, 10), 100, tree.transform.position.z + UnityEngine.Random.Range(4, 10)), Quaternion.Euler(0, UnityEngine.Random.Range(0, 360), 0));
+								smallerBabyTree.transform.localScale = (treeScale / 3);
 							}
 						}
 					}
 				}
 			}
-			enumerator = UnityRuntimeServices.GetEnumerator(this.objects);
-			while (enumerator.MoveNext()) {
-				item = (KeyValuePair<EObjectTypes, Vector2>)enumerator.Current;
+			objectEnumerator = UnityRuntimeServices.GetEnumerator(this.objects);
+			while (objectEnumerator.MoveNext()) {
+				objectItem = (KeyValuePair<EObjectTypes, Vector2>)objectEnumerator.Current;
 				biomeObjectMapItem = this.objectMappings.FirstOrDefault(delegate(BiomeObjectMapItem o) {
-					return o.type == item.Key;
+					return o.type == objectItem.Key;
 				});
-				UnityRuntimeServices.Update(enumerator, item);
+				UnityRuntimeServices.Update(objectEnumerator, objectItem);
 				// An object type with no mapping entry is skipped.
 				if(RuntimeServices.EqualityOperator(biomeObjectMapItem, null))
 				continue;
-				if(item.Key == EObjectTypes.Rocks1 || item.Key == EObjectTypes.Rocks2 || item.Key == EObjectTypes.Rocks3 || item.Key == EObjectTypes.Rocks4) {
+				if(objectItem.Key == EObjectTypes.Rocks1 || objectItem.Key == EObjectTypes.Rocks2 || objectItem.Key == EObjectTypes.Rocks3 || objectItem.Key == EObjectTypes.Rocks4) {
 					// A rock pile has 3 to 8 pieces, each spawned 50 units higher than the last,
 					// starting at 100.
-					num4 = System.Math.Round((double)UnityEngine.Random.Range(3, 9));
-					for(num5 = 0; (num5 < num4); num5++) {
-						transform4 = (Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)biomeObjectMapItem.@object, new Vector3(item.Value.x + UnityEngine.Random.Range(-15, 15), 100 + (num5 * 50), item.Value.y + UnityEngine.Random.Range(-15, 15)), Quaternion.identity);
-						UnityRuntimeServices.Update(enumerator, item);
-						transform4.transform.Rotate(new Vector3((float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360)));
-						transform4.transform.localScale = (transform4.transform.localScale + (new Vector3(1, 1, 1) * UnityEngine.Random.Range(-0.5f, 0.5f)));
+					rockCount = System.Math.Round((double)UnityEngine.Random.Range(3, 9));
+					for(rockIndex = 0; (rockIndex < rockCount); rockIndex++) {
+						rock = (Transform)UnityEngine.Object.Instantiate(biomeObjectMapItem.@object, new Vector3(objectItem.Value.x + UnityEngine.Random.Range(-15, 15), 100 + (rockIndex * 50), objectItem.Value.y + UnityEngine.Random.Range(-15, 15)), Quaternion.identity);
+						UnityRuntimeServices.Update(objectEnumerator, objectItem);
+						rock.transform.Rotate(new Vector3(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360)));
+						rock.transform.localScale = (rock.transform.localScale + (new Vector3(1, 1, 1) * UnityEngine.Random.Range(-0.5f, 0.5f)));
 					}
 					continue;
 				}
-				((Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)biomeObjectMapItem.@object, new Vector3(item.Value.x, 100, item.Value.y), Quaternion.identity)).Rotate(new Vector3((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
-				UnityRuntimeServices.Update(enumerator, item);
+				((Transform)UnityEngine.Object.Instantiate(biomeObjectMapItem.@object, new Vector3(objectItem.Value.x, 100, objectItem.Value.y), Quaternion.identity)).Rotate(new Vector3(0, UnityEngine.Random.Range(0, 360), 0));
+				UnityRuntimeServices.Update(objectEnumerator, objectItem);
 			}
-			enumerator2 = UnityRuntimeServices.GetEnumerator(this.spawners);
-			while (enumerator2.MoveNext()) {
-				item2 = (KeyValuePair<EEnemyTypes, Vector2>)enumerator2.Current;
+			spawnerEnumerator = UnityRuntimeServices.GetEnumerator(this.spawners);
+			while (spawnerEnumerator.MoveNext()) {
+				spawnerItem = (KeyValuePair<EEnemyTypes, Vector2>)spawnerEnumerator.Current;
 				biomeEnemyMapItem = this.enemyMappings.FirstOrDefault(delegate(BiomeEnemyMapItem o) {
-					return o.type == item2.Key;
+					return o.type == spawnerItem.Key;
 				});
-				UnityRuntimeServices.Update(enumerator2, item2);
+				UnityRuntimeServices.Update(spawnerEnumerator, spawnerItem);
 				// An enemy type with no mapping entry is skipped.
 				if(RuntimeServices.EqualityOperator(biomeEnemyMapItem, null))
 				continue;
-				((Transform)UnityEngine.Object.Instantiate((UnityEngine.Object)biomeEnemyMapItem.@object, new Vector3(item2.Value.x, 100, item2.Value.y), Quaternion.identity)).Rotate(new Vector3((float)0, (float)UnityEngine.Random.Range(0, 360), (float)0));
-				UnityRuntimeServices.Update(enumerator2, item2);
+				((Transform)UnityEngine.Object.Instantiate(biomeEnemyMapItem.@object, new Vector3(spawnerItem.Value.x, 100, spawnerItem.Value.y), Quaternion.identity)).Rotate(new Vector3(0, UnityEngine.Random.Range(0, 360), 0));
+				UnityRuntimeServices.Update(spawnerEnumerator, spawnerItem);
 			}
 			this.generated = 6;
 		}
@@ -191,41 +191,41 @@ public class biomeGenerator : MonoBehaviour {
 			return;
 			// The snow maker is placed at height 24 above this object's x and z, whatever this
 			// object's own height is.
-			UnityEngine.Object.Instantiate((UnityEngine.Object)this.snow_make_prefab, this.transform.position + new Vector3((float)0, -this.transform.position.y + 24, (float)0), Quaternion.Euler((float)90, (float)0, (float)0));
-			biome = biomes[0, 0];
+			UnityEngine.Object.Instantiate(this.snow_make_prefab, this.transform.position + new Vector3(0, -this.transform.position.y + 24, 0), Quaternion.Euler(90, 0, 0));
+			nearestBiome = biomes[0, 0];
 			// The nearest cell is found by squared distance, which avoids a square root and gives
 			// the same order.
-			num6 = Mathf.Infinity;
+			nearestSqrDistance = Mathf.Infinity;
 			for(i = 0; i < 8; i++) {
 				for(j = 0; j < 8; j++) {
-					vector2 = biomes[i, j].position - new Vector2(this.transform.position.x, this.transform.position.z);
-					if(vector2.sqrMagnitude < num6) {
-						num6 = (float)(vector2.sqrMagnitude);
-						biome = biomes[i, j];
+					toCell = biomes[i, j].position - new Vector2(this.transform.position.x, this.transform.position.z);
+					if(toCell.sqrMagnitude < nearestSqrDistance) {
+						nearestSqrDistance = toCell.sqrMagnitude;
+						nearestBiome = biomes[i, j];
 					}
 				}
 			}
 			// Village has no entry here, so near a village the previous cold_factor stays in
 			// place.
-			if(biome.biomeType == EBiomeTypes.Tundra)
+			if(nearestBiome.biomeType == EBiomeTypes.Tundra)
 			backpack.cold_factor = 0.9f;
 			else
-			if(biome.biomeType == EBiomeTypes.Sea)
+			if(nearestBiome.biomeType == EBiomeTypes.Sea)
 			backpack.cold_factor = 1f;
 			else
-			if(biome.biomeType == EBiomeTypes.Blizzard)
+			if(nearestBiome.biomeType == EBiomeTypes.Blizzard)
 			backpack.cold_factor = 1.5f;
 			else
-			if(biome.biomeType == EBiomeTypes.Glacier)
+			if(nearestBiome.biomeType == EBiomeTypes.Glacier)
 			backpack.cold_factor = 1f;
 			else
-			if(biome.biomeType == EBiomeTypes.Rocky)
+			if(nearestBiome.biomeType == EBiomeTypes.Rocky)
 			backpack.cold_factor = 1f;
 			else
-			if(biome.biomeType == EBiomeTypes.DeepSnow)
+			if(nearestBiome.biomeType == EBiomeTypes.DeepSnow)
 			backpack.cold_factor = 1.2f;
 			else
-			if(biome.biomeType == EBiomeTypes.FrozenLakeRiver)
+			if(nearestBiome.biomeType == EBiomeTypes.FrozenLakeRiver)
 			backpack.cold_factor = 1f;
 			// Colder biomes snow more often. Blizzard at 1.5 waits 1.5 s, while Tundra at 0.9
 			// waits 3.3 s.
@@ -236,19 +236,19 @@ public class biomeGenerator : MonoBehaviour {
 	public virtual void GenerateBiomeGrid() {
 		int i;
 		int j;
-		int num2;
-		int num4;
+		int rowShift;
+		int n;
 		int rand;
-		EBiomeTypes eBiomeTypes;
-		Vector2 vector2;
-		Vector2 vector3;
+		EBiomeTypes biomeType;
+		Vector2 cellPosition;
+		Vector2 cellSize;
 		System.Collections.Generic.List<EBiomeTypes> neighbors;
-		System.Collections.Generic.List<EBiomeTypes> list3;
+		System.Collections.Generic.List<EBiomeTypes> possibleTypes;
 		Vector2 validPlacementPosition;
 		BiomeTemplate template;
-		int num5;
+		int objectWeightSum;
 		BiomeObject biomeObject;
-		int num6;
+		int enemyWeightSum;
 		BiomeEnemy biomeEnemy;
 		biomeRng = new UnityEngine.Random();
 		// The shared Random is seeded here, so the grid, objects and spawners repeat for the same
@@ -257,18 +257,18 @@ public class biomeGenerator : MonoBehaviour {
 		this.spawners = new System.Collections.Generic.List<KeyValuePair<EEnemyTypes, Vector2>>();
 		this.objects = new System.Collections.Generic.List<KeyValuePair<EObjectTypes, Vector2>>();
 		this.clumpers = new System.Collections.Generic.List<BiomeObjectClumper>();
-		biomes = (Biome[,])((object)System.Array.CreateInstance(typeof(Biome), new int[]{
+		biomes = (Biome[,])(System.Array.CreateInstance(typeof(Biome), new int[]{
 			this.biomeRows,
 			this.biomeColumns
 		}));
 		// This is the cell size. Every odd column is shifted by half a cell width, which staggers
 		// the grid.
-		vector3 = new Vector2((float)(mapSize.width / ((float)this.biomeRows)), (float)(mapSize.height / ((float)this.biomeColumns)));
+		cellSize = new Vector2(mapSize.width / this.biomeRows, mapSize.height / this.biomeColumns);
 		for(i = 0; (i < this.biomeColumns); i++) {
-			num2 = ((i % 2 != 1) ? 0 : ((int)(vector3.x * 0.5f)));
+			rowShift = ((i % 2 != 1) ? 0 : ((int)(cellSize.x * 0.5f)));
 			for(j = 0; (j < this.biomeRows); j++) {
-				eBiomeTypes = default(EBiomeTypes);
-				vector2 = new Vector2(mapSize.x + vector3.x * j + num2, mapSize.y + vector3.y * i);
+				biomeType = default(EBiomeTypes);
+				cellPosition = new Vector2(mapSize.x + cellSize.x * j + rowShift, mapSize.y + cellSize.y * i);
 				neighbors = new System.Collections.Generic.List<EBiomeTypes>();
 				// Cells are filled in order, so the neighbours above, above-right and to the left
 				// already hold their types when this cell is chosen.
@@ -279,12 +279,12 @@ public class biomeGenerator : MonoBehaviour {
 				}
 				if(j > 0)
 				neighbors.Add(biomes[j - 1, i].biomeType);
-				list3 = this.biomeTemplateDictionary.Select(delegate(BiomeTemplate b) {
+				possibleTypes = this.biomeTemplateDictionary.Select(delegate(BiomeTemplate b) {
 					return b.type;
 				}).Distinct().ToList<EBiomeTypes>();
 				// A type is dropped if its template conflicts with a neighbour. Every template
 				// here lists no conflicts, so nothing is removed.
-				list3.RemoveAll(delegate(EBiomeTypes possibleType) {
+				possibleTypes.RemoveAll(delegate(EBiomeTypes possibleType) {
 					BiomeTemplate candidate = this.GetRandomBiomeTemplate(possibleType);
 					if(RuntimeServices.EqualityOperator(candidate, null))
 					return false;
@@ -298,29 +298,29 @@ public class biomeGenerator : MonoBehaviour {
 					});
 				});
 				// When every type is removed, the cell keeps the enum's default type.
-				if(list3.Count > 0)
-				eBiomeTypes = list3[UnityEngine.Random.Range(0, list3.Count)];
-				biomes[j, i] = new Biome(eBiomeTypes, vector2);
+				if(possibleTypes.Count > 0)
+				biomeType = possibleTypes[UnityEngine.Random.Range(0, possibleTypes.Count)];
+				biomes[j, i] = new Biome(biomeType, cellPosition);
 			}
 		}
 		this.clumpers.Clear();
-		for(num4 = 0; (num4 < this.numClumpers); num4++) {
-			this.clumpers.Add(new BiomeObjectClumper(new Vector2(UnityEngine.Random.Range(mapSize.xMin, mapSize.xMax), UnityEngine.Random.Range(mapSize.yMin, mapSize.yMax)), (float)100));
+		for(n = 0; (n < this.numClumpers); n++) {
+			this.clumpers.Add(new BiomeObjectClumper(new Vector2(UnityEngine.Random.Range(mapSize.xMin, mapSize.xMax), UnityEngine.Random.Range(mapSize.yMin, mapSize.yMax)), 100));
 		}
-		for(num4 = 0; (num4 < this.numObjects); num4++) {
+		for(n = 0; (n < this.numObjects); n++) {
 			validPlacementPosition = this.GetValidPlacementPosition(mapSize, blacklistedAreas);
 			template = null;
 			// The call returns null only when no template has the chosen cell's type. If that
 			// never changes, this loop never ends.
 			while (RuntimeServices.EqualityOperator(template, null))
 			template = this.SelectRandomClosestBiome(validPlacementPosition);
-			num5 = template.objects.Select(delegate(BiomeObject o) {
+			objectWeightSum = template.objects.Select(delegate(BiomeObject o) {
 				return o.weight;
 			}).Sum();
 			// The integer Range excludes its upper bound, so rand falls in [0, sum). Subtracting
 			// each weight walks the list. With weights 1, 1, 1 and rand 2, the third object is
 			// chosen.
-			rand = UnityEngine.Random.Range(0, num5);
+			rand = UnityEngine.Random.Range(0, objectWeightSum);
 			biomeObject = template.objects.First(delegate(BiomeObject o) {
 				if(rand < o.weight)
 				return true;
@@ -329,17 +329,17 @@ public class biomeGenerator : MonoBehaviour {
 			});
 			this.objects.Add(new KeyValuePair<EObjectTypes, Vector2>(biomeObject.objectType, validPlacementPosition));
 		}
-		for(num4 = 0; (num4 < this.numSpawners); num4++) {
+		for(n = 0; (n < this.numSpawners); n++) {
 			validPlacementPosition = this.GetValidPlacementPosition(mapSize, blacklistedAreas);
 			template = null;
 			while (RuntimeServices.EqualityOperator(template, null))
 			template = this.SelectRandomClosestBiome(validPlacementPosition);
-			num6 = template.enemies.Select(delegate(BiomeEnemy o) {
+			enemyWeightSum = template.enemies.Select(delegate(BiomeEnemy o) {
 				return o.weight;
 			}).Sum();
 			// This is the same weighted walk as for objects. A template with no enemies, such as
 			// Village, places no spawner.
-			rand = UnityEngine.Random.Range(0, num6);
+			rand = UnityEngine.Random.Range(0, enemyWeightSum);
 			biomeEnemy = template.enemies.FirstOrDefault(delegate(BiomeEnemy o) {
 				if(rand < o.weight)
 				return true;
@@ -353,20 +353,20 @@ public class biomeGenerator : MonoBehaviour {
 	
 	private BiomeTemplate GetRandomBiomeTemplate(EBiomeTypes type) {
 		BiomeTemplate biomeTemplate = null;
-		System.Collections.Generic.IEnumerable<BiomeTemplate> enumerable = from b in this.biomeTemplateDictionary
+		System.Collections.Generic.IEnumerable<BiomeTemplate> templates = from b in this.biomeTemplateDictionary
 		where b.type == type
 		select b;
-		if(enumerable.Count<BiomeTemplate>() > 0) {
-			int num = enumerable.Select(delegate(BiomeTemplate b) {
+		if(templates.Count<BiomeTemplate>() > 0) {
+			int weightSum = templates.Select(delegate(BiomeTemplate b) {
 				return b.weight;
 			}).Sum();
-			// num2 falls in [0, num), and the test uses <=. With a single template of weight 1,
-			// num2 is 0 and that template is returned.
-			int num2 = UnityEngine.Random.Range(0, num);
-			biomeTemplate = enumerable.FirstOrDefault(delegate(BiomeTemplate b) {
-				if(num2 <= b.weight)
+			// rand falls in [0, weightSum), and the test uses <=. With a single template of weight 1,
+			// rand is 0 and that template is returned.
+			int rand = UnityEngine.Random.Range(0, weightSum);
+			biomeTemplate = templates.FirstOrDefault(delegate(BiomeTemplate b) {
+				if(rand <= b.weight)
 				return true;
-				num2 -= b.weight;
+				rand -= b.weight;
 				return false;
 			});
 		}
@@ -377,16 +377,16 @@ public class biomeGenerator : MonoBehaviour {
 		Vector2 position = default(Vector2);
 		do {
 			position = new Vector2(UnityEngine.Random.Range(mapSize.x, mapSize.xMax), UnityEngine.Random.Range(mapSize.y, mapSize.yMax));
-			Vector2 vector2 = default(Vector2);
+			Vector2 pull = default(Vector2);
 			this.clumpers.ForEach(delegate(BiomeObjectClumper c) {
-				float val = Vector2.Distance(c.position, position);
+				float distance = Vector2.Distance(c.position, position);
 				// Each clumper pulls the point toward itself by the weight 1/2^((d/force)^4). With
 				// force 100, a point at d=0 lands on the clumper, at d=100 it moves halfway, and
 				// at d=200 the weight is 2^-16, so the pull is negligible. Objects and spawners
 				// therefore gather within about one force radius of each clumper.
-				vector2 = vector2 + (c.position - position) * ((float)(1 / Math.Pow(2, Math.Pow((double)(val * (1 / c.force)), 4))));
+				pull = pull + (c.position - position) * ((float)(1 / Math.Pow(2, Math.Pow(distance * (1 / c.force), 4))));
 			});
-			position += vector2;
+			position += pull;
 		} while(blacklistedAreas.Any(delegate(Rect a) {
 			return a.Contains(position);
 		}));
@@ -394,32 +394,32 @@ public class biomeGenerator : MonoBehaviour {
 	}
 	
 	private BiomeTemplate SelectRandomClosestBiome(Vector2 position) {
-		List<int> list = Enumerable.Range(0, this.biomeRows * this.biomeColumns).ToList<int>();
+		List<int> cells = Enumerable.Range(0, this.biomeRows * this.biomeColumns).ToList<int>();
 		// This sorts the cell indices by the distance from each cell's centre to the point.
-		list.Sort(delegate(int index1, int index2) {
-			int num = this.biomeRows * this.biomeColumns;
-			if(index1 >= num || index2 >= num)
+		cells.Sort(delegate(int index1, int index2) {
+			int cellCount = this.biomeRows * this.biomeColumns;
+			if(index1 >= cellCount || index2 >= cellCount)
 			throw new System.ArgumentOutOfRangeException();
 			// A flat index maps to the cell [index % biomeRows, index / biomeRows], the same
 			// layout the grid is filled with.
-			Vector2 position2 = biomeGenerator.biomes[index1 % this.biomeRows, index1 / this.biomeRows].position;
-			Vector2 position3 = biomeGenerator.biomes[index2 % this.biomeRows, index2 / this.biomeRows].position;
-			if(position2 == position3)
+			Vector2 cellPosition1 = biomeGenerator.biomes[index1 % this.biomeRows, index1 / this.biomeRows].position;
+			Vector2 cellPosition2 = biomeGenerator.biomes[index2 % this.biomeRows, index2 / this.biomeRows].position;
+			if(cellPosition1 == cellPosition2)
 			return 0;
-			return Vector2.Distance(position2, position).CompareTo(Vector2.Distance(position3, position));
+			return Vector2.Distance(cellPosition1, position).CompareTo(Vector2.Distance(cellPosition2, position));
 		});
 		// Only the three nearest cells are kept, so the grid needs at least three cells.
-		list = list.GetRange(0, 3);
+		cells = cells.GetRange(0, 3);
 		// The three cells are weighted by closeness, the inverse of their distance to the point.
 		// For distances 10, 20 and 30 the weights are 6, 3 and 2 sixtieths, so the first cell is
 		// chosen 6 times in 11.
-		IEnumerable<KeyValuePair<int, float>> source = list.Select((System.Func<int, KeyValuePair<int, float>>)((b) => new KeyValuePair<int, float>(b, 1 / Math.Abs(Vector2.Distance(biomeGenerator.biomes[b % this.biomeRows, b / this.biomeRows].position, position)))));
-		float num = source.Select((System.Func<KeyValuePair<int, float>, float>)(b => b.Value)).Sum();
-		float num2 = UnityEngine.Random.Range((float)0, num);
-		int key = source.First(delegate(KeyValuePair<int, float> b) {
-			if(num2 <= b.Value)
+		IEnumerable<KeyValuePair<int, float>> closeness = cells.Select((b) => new KeyValuePair<int, float>(b, 1 / Math.Abs(Vector2.Distance(biomeGenerator.biomes[b % this.biomeRows, b / this.biomeRows].position, position))));
+		float closenessSum = closeness.Select(b => b.Value).Sum();
+		float rand = UnityEngine.Random.Range(0, closenessSum);
+		int key = closeness.First(delegate(KeyValuePair<int, float> b) {
+			if(rand <= b.Value)
 			return true;
-			num2 -= b.Value;
+			rand -= b.Value;
 			return false;
 		}).Key;
 		return this.GetRandomBiomeTemplate(biomeGenerator.biomes[key % this.biomeRows, key / this.biomeRows].biomeType);
