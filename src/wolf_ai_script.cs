@@ -18,7 +18,7 @@ public class wolf_ai_script : MonoBehaviour
 
 	private float idle_walk_timer = 10f;
 
-	private float ram_speed = 1f;
+	private float charge_speed = 1f;
 
 	public float sight_range = 200f;
 
@@ -50,9 +50,8 @@ public class wolf_ai_script : MonoBehaviour
 
 	public virtual void Update()
 	{
-		bool flag = true;
 		// The threat search runs only on every other frame.
-		if (sense == flag)
+		if (sense)
 		{
 			threat = FindClosestThreat();
 		}
@@ -63,16 +62,16 @@ public class wolf_ai_script : MonoBehaviour
 		// When the threat is 3000 squared units away or farther, the wolf does nothing at all.
 		if (!(distance_to_man >= 3000f))
 		{
-			int num = FindWolvesNearby();
-			GameObject gameObject = GameObject.FindWithTag("cloak");
-			float num2;
-			if (gameObject != null)
+			int pack_size = FindWolvesNearby();
+			GameObject cloak = GameObject.FindWithTag("cloak");
+			float cloak_distance;
+			if (cloak != null)
 			{
-				num2 = (gameObject.transform.position - transform.position).sqrMagnitude;
+				cloak_distance = (cloak.transform.position - transform.position).sqrMagnitude;
 			}
 			else
 			{
-				num2 = float.PositiveInfinity;
+				cloak_distance = float.PositiveInfinity;
 			}
 			if (state == 0 || state == 1)
 			{
@@ -91,7 +90,7 @@ public class wolf_ai_script : MonoBehaviour
 				}
 				// FindWolvesNearby counts this wolf too, so a lone wolf uses attack_range × 1.
 				// Each packmate raises the reach of the trigger.
-				if (!(distance_to_man > attack_range * (float)num))
+				if (!(distance_to_man > attack_range * pack_size))
 				{
 					state = 4;
 				}
@@ -100,7 +99,7 @@ public class wolf_ai_script : MonoBehaviour
 					state = 5;
 				}
 				// Being close to the cloak overrides every idle, alert or pack choice made above.
-				if (!(num2 > sight_range * 1.5f))
+				if (!(cloak_distance > sight_range * 1.5f))
 				{
 					state = 2;
 				}
@@ -119,7 +118,7 @@ public class wolf_ai_script : MonoBehaviour
 			if (state == 4)
 			{
 				animation.CrossFade("alert_fox");
-				if (!(distance_to_man >= attack_range * (float)num))
+				if (!(distance_to_man >= attack_range * pack_size))
 				{
 					state = 3;
 				}
@@ -131,15 +130,15 @@ public class wolf_ai_script : MonoBehaviour
 			if (state == 2)
 			{
 				animation.CrossFade("stalk_fox");
-				if (gameObject != null)
+				if (cloak != null)
 				{
-					Quaternion rotation = transform.rotation;
-					transform.LookAt(gameObject.transform.position);
-					float y = transform.rotation.eulerAngles.y;
-					transform.rotation = rotation;
-					float y2 = transform.rotation.eulerAngles.y;
+					Quaternion old_rotation = transform.rotation;
+					transform.LookAt(cloak.transform.position);
+					float target_y = transform.rotation.eulerAngles.y;
+					transform.rotation = old_rotation;
+					float current_y = transform.rotation.eulerAngles.y;
 					// The turn toward the cloak is capped at 90 degrees per second, not snapped.
-					transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(y2, y, 90f * Time.deltaTime)), 0f);
+					transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90f * Time.deltaTime)), 0f);
 					if (!drift)
 					{
 						transform.Translate(Vector3.forward * Time.deltaTime * 5f);
@@ -148,7 +147,7 @@ public class wolf_ai_script : MonoBehaviour
 					{
 						transform.Translate(Vector3.forward * Time.deltaTime * 5f * 0.6f);
 					}
-					if (!(distance_to_man >= attack_range * (float)num))
+					if (!(distance_to_man >= attack_range * pack_size))
 					{
 						state = 3;
 					}
@@ -157,7 +156,7 @@ public class wolf_ai_script : MonoBehaviour
 			if (state == 3)
 			{
 				// The attack animation plays only inside 50 squared units and above 1.5 speed.
-				if (distance_to_man >= 50f || ram_speed <= 1.5f)
+				if (distance_to_man >= 50f || charge_speed <= 1.5f)
 				{
 					animation.CrossFade("run_fox");
 				}
@@ -165,42 +164,42 @@ public class wolf_ai_script : MonoBehaviour
 				{
 					animation.CrossFade("attack_fox");
 				}
-				Quaternion rotation2 = transform.rotation;
+				Quaternion old_rotation = transform.rotation;
 				transform.LookAt(threat.transform.position);
-				float y3 = transform.rotation.eulerAngles.y;
-				transform.rotation = rotation2;
-				float y4 = transform.rotation.eulerAngles.y;
+				float target_y = transform.rotation.eulerAngles.y;
+				transform.rotation = old_rotation;
+				float current_y = transform.rotation.eulerAngles.y;
 				// This is the signed gap between the current heading and the threat direction,
 				// wrapped into -180..180.
-				object heading_error = cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(y4, y3, 180f), -180f, 180f), cycle(y4, -180f, 180f)), -180f, 180f);
+				object heading_error = cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(current_y, target_y, 180f), -180f, 180f), cycle(current_y, -180f, 180f)), -180f, 180f);
 				// While the wolf is aimed within 45 degrees, it gains 0.01 speed per frame.
 				// Otherwise it loses 0.01, clamped to 0.8..2.2.
 				if (Mathf.Abs(RuntimeServices.UnboxSingle(heading_error)) < 45f)
 				{
-					ram_speed += 0.01f;
+					charge_speed += 0.01f;
 				}
 				else
 				{
-					ram_speed -= 0.01f;
+					charge_speed -= 0.01f;
 				}
-				if (ram_speed < 0.8f)
+				if (charge_speed < 0.8f)
 				{
-					ram_speed = 0.8f;
+					charge_speed = 0.8f;
 				}
-				else if (ram_speed > 2.2f)
+				else if (charge_speed > 2.2f)
 				{
-					ram_speed = 2.2f;
+					charge_speed = 2.2f;
 				}
 				// Turning slows as speed builds: 126 degrees per second at 0.8 and zero at 2.2, so
 				// a full-speed charge runs straight.
-				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(y4, y3, 90f * (2.2f - ram_speed) * Time.deltaTime)), 0f);
+				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90f * (2.2f - charge_speed) * Time.deltaTime)), 0f);
 				if (!drift)
 				{
-					transform.Translate(Vector3.forward * Time.deltaTime * 5f * ram_speed);
+					transform.Translate(Vector3.forward * Time.deltaTime * 5f * charge_speed);
 				}
 				else
 				{
-					transform.Translate(Vector3.forward * Time.deltaTime * 5f * ram_speed * 0.6f);
+					transform.Translate(Vector3.forward * Time.deltaTime * 5f * charge_speed * 0.6f);
 				}
 				if (!(distance_to_man < sight_range))
 				{
@@ -210,16 +209,16 @@ public class wolf_ai_script : MonoBehaviour
 			if (state == 5)
 			{
 				animation.CrossFade("stalk_fox");
-				Quaternion rotation3 = transform.rotation;
+				Quaternion old_rotation = transform.rotation;
 				// State 5 is entered only when another wolf lies within range, so nearestWolf is
 				// not null here.
 				transform.LookAt(nearestWolf().transform.position);
-				float y5 = transform.rotation.eulerAngles.y;
-				transform.rotation = rotation3;
-				float y6 = transform.rotation.eulerAngles.y;
-				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(y6, y5, 90f * Time.deltaTime)), 0f);
+				float target_y = transform.rotation.eulerAngles.y;
+				transform.rotation = old_rotation;
+				float current_y = transform.rotation.eulerAngles.y;
+				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90f * Time.deltaTime)), 0f);
 				transform.Translate(Vector3.forward * Time.deltaTime * 2f);
-				if (!(distance_to_man > attack_range * (float)num))
+				if (!(distance_to_man > attack_range * pack_size))
 				{
 					state = 4;
 				}
@@ -246,23 +245,23 @@ public class wolf_ai_script : MonoBehaviour
 
 	public virtual GameObject FindClosestThreat()
 	{
-		float num = float.PositiveInfinity;
-		object rhs = null;
-		object result = null;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
-		if (gameObject == null) return null;
-		float sqrMagnitude = (gameObject.transform.position - transform.position).sqrMagnitude;
+		float closest_distance = float.PositiveInfinity;
+		object offset = null;
+		object sqr_distance = null;
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player == null) return null;
+		float player_distance = (player.transform.position - transform.position).sqrMagnitude;
 		// Beyond 2200 squared units the player is returned at once. Nearer than that, a moose or
 		// dog wins only if it is closer than the player.
-		if (!(sqrMagnitude <= 2200f))
+		if (!(player_distance <= 2200f))
 		{
-			return gameObject;
+			return player;
 		}
-		GameObject[] array = GameObject.FindGameObjectsWithTag("moose");
-		GameObject[] array2 = GameObject.FindGameObjectsWithTag("dog");
-		IEnumerable<GameObject> enumerable = Enumerable.Concat<GameObject>(array, array2);
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(enumerable);
-		GameObject gameObject2 = null;
+		GameObject[] moose = GameObject.FindGameObjectsWithTag("moose");
+		GameObject[] dogs = GameObject.FindGameObjectsWithTag("dog");
+		IEnumerable<GameObject> threats = Enumerable.Concat<GameObject>(moose, dogs);
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(threats);
+		GameObject closest = null;
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
@@ -270,48 +269,47 @@ public class wolf_ai_script : MonoBehaviour
 			{
 				current = RuntimeServices.Coerce(current, typeof(GameObject));
 			}
-			GameObject gameObject3 = (GameObject)current;
-			rhs = gameObject3.transform.position - transform.position;
-			UnityRuntimeServices.Update(enumerator, gameObject3);
-			result = UnityRuntimeServices.GetProperty(rhs, "sqrMagnitude");
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", result, num)))
+			GameObject candidate = (GameObject)current;
+			offset = candidate.transform.position - transform.position;
+			UnityRuntimeServices.Update(enumerator, candidate);
+			sqr_distance = UnityRuntimeServices.GetProperty(offset, "sqrMagnitude");
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, closest_distance)))
 			{
-				gameObject2 = gameObject3;
-				UnityRuntimeServices.Update(enumerator, gameObject3);
-				num = RuntimeServices.UnboxSingle(result);
+				closest = candidate;
+				UnityRuntimeServices.Update(enumerator, candidate);
+				closest_distance = RuntimeServices.UnboxSingle(sqr_distance);
 			}
 		}
-		// With no moose or dog, num stays infinite and the player is returned.
-		if (!(sqrMagnitude < num))
+		// With no moose or dog, closest_distance stays infinite and the player is returned.
+		if (!(player_distance < closest_distance))
 		{
-			return gameObject2;
+			return closest;
 		}
-		return gameObject;
+		return player;
 	}
 
 	public virtual float distanceToWolf()
 	{
-		float num = float.PositiveInfinity;
-		object obj = null;
-		object result = null;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("wolf");
+		float closest_distance = float.PositiveInfinity;
+		object offset = null;
+		object sqr_distance = null;
+		GameObject[] wolves = GameObject.FindGameObjectsWithTag("wolf");
 		GameObject closest = null;
-		GameObject[] array2 = array;
-		int num2 = 0;
-		int num3 = array2.Length;
-		while (num2 < num3)
+		int i = 0;
+		int count = wolves.Length;
+		while (i < count)
 		{
-			obj = array2[num2].transform.position - transform.position;
-			result = UnityRuntimeServices.GetProperty(obj, "sqrMagnitude");
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", result, num)) && array2[num2] != gameObject)
+			offset = wolves[i].transform.position - transform.position;
+			sqr_distance = UnityRuntimeServices.GetProperty(offset, "sqrMagnitude");
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, closest_distance)) && wolves[i] != gameObject)
 			{
-				closest = array2[num2];
-				num = RuntimeServices.UnboxSingle(result);
+				closest = wolves[i];
+				closest_distance = RuntimeServices.UnboxSingle(sqr_distance);
 			}
-			num2++;
+			i++;
 		}
 		// The result is squared, and it is infinite when no other wolf exists.
-		return num;
+		return closest_distance;
 	}
 
 	public virtual void OnTriggerEnter(Collider other)
@@ -344,7 +342,7 @@ public class wolf_ai_script : MonoBehaviour
 		}
 		if (other.gameObject.tag == "Player" && state != 6)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation);
+			UnityEngine.Object.Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation);
 			UnityEngine.Object.Destroy(GameObject.FindGameObjectWithTag("Player"));
 			// The reload runs after 10 seconds inside this coroutine, so the wolf must still exist
 			// by then.
@@ -377,24 +375,23 @@ public class wolf_ai_script : MonoBehaviour
 
 	public virtual GameObject nearestWolf()
 	{
-		float num = float.PositiveInfinity;
-		object obj = null;
-		object result = null;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("wolf");
+		float closest_distance = float.PositiveInfinity;
+		object offset = null;
+		object sqr_distance = null;
+		GameObject[] wolves = GameObject.FindGameObjectsWithTag("wolf");
 		GameObject nearest = null;
-		GameObject[] array2 = array;
-		int num2 = 0;
-		int num3 = array2.Length;
-		while (num2 < num3)
+		int i = 0;
+		int count = wolves.Length;
+		while (i < count)
 		{
-			obj = array2[num2].transform.position - transform.position;
-			result = UnityRuntimeServices.GetProperty(obj, "sqrMagnitude");
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", result, num)) && array2[num2] != gameObject)
+			offset = wolves[i].transform.position - transform.position;
+			sqr_distance = UnityRuntimeServices.GetProperty(offset, "sqrMagnitude");
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, closest_distance)) && wolves[i] != gameObject)
 			{
-				nearest = array2[num2];
-				num = RuntimeServices.UnboxSingle(result);
+				nearest = wolves[i];
+				closest_distance = RuntimeServices.UnboxSingle(sqr_distance);
 			}
-			num2++;
+			i++;
 		}
 		// This returns null when this is the only wolf.
 		return nearest;
@@ -402,23 +399,22 @@ public class wolf_ai_script : MonoBehaviour
 
 	public virtual int FindWolvesNearby()
 	{
-		object arg = null;
-		int num = 0;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("wolf");
-		GameObject[] array2 = array;
-		int num2 = 0;
-		int num3 = array2.Length;
-		while (num2 < num3)
+		object offset = null;
+		int nearby = 0;
+		GameObject[] wolves = GameObject.FindGameObjectsWithTag("wolf");
+		int i = 0;
+		int count = wolves.Length;
+		while (i < count)
 		{
-			arg = array2[num2].transform.position - transform.position;
+			offset = wolves[i].transform.position - transform.position;
 			// pack_radius is compared to a squared distance, so 150 means about 12.2 units.
-			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.GetProperty(arg, "sqrMagnitude"), pack_radius)))
+			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.GetProperty(offset, "sqrMagnitude"), pack_radius)))
 			{
-				num++;
+				nearby++;
 			}
-			num2++;
+			i++;
 		}
-		return num;
+		return nearby;
 	}
 
 	[DuckTyped]
@@ -426,19 +422,15 @@ public class wolf_ai_script : MonoBehaviour
 	{
 		// The result wraps val into [min, max) with a rounded period. For example, cycle(190,
 		// -180, 180) gives -170.
-		float num = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
-		object obj = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), num);
+		float period = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
+		object remainder = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), period);
 		// Modulus keeps the sign of the left operand, so a negative remainder is shifted up by one
 		// period.
-		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", obj, 0)))
+		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", remainder, 0)))
 		{
-			object lhs = obj;
-			object rhs = num;
-			obj = RuntimeServices.InvokeBinaryOperator("op_Addition", lhs, rhs);
+			remainder = RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, period);
 		}
-		object lhs2 = obj;
-		object rhs2 = min;
-		return RuntimeServices.InvokeBinaryOperator("op_Addition", lhs2, rhs2);
+		return RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, min);
 	}
 
 	[DuckTyped]
@@ -447,20 +439,16 @@ public class wolf_ai_script : MonoBehaviour
 		// Each call moves the angle by at most speed toward target along the shorter arc. For
 		// example, angle 10, target 100, speed 5 gives 15. A gap within speed returns the target
 		// exactly.
-		object obj = cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", target, angle), -180f, 180f);
-		if (!RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", obj, RuntimeServices.InvokeUnaryOperator("op_UnaryNegation", speed))))
+		object diff = cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", target, angle), -180f, 180f);
+		if (!RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", diff, RuntimeServices.InvokeUnaryOperator("op_UnaryNegation", speed))))
 		{
-			if (!RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", obj, speed)))
+			if (!RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", diff, speed)))
 			{
 				return target;
 			}
-			object lhs2 = angle;
-			object rhs2 = speed;
-			return RuntimeServices.InvokeBinaryOperator("op_Addition", lhs2, rhs2);
+			return RuntimeServices.InvokeBinaryOperator("op_Addition", angle, speed);
 		}
-		object lhs = angle;
-		object rhs = speed;
-		return RuntimeServices.InvokeBinaryOperator("op_Subtraction", lhs, rhs);
+		return RuntimeServices.InvokeBinaryOperator("op_Subtraction", angle, speed);
 	}
 
 	public virtual void Main()
