@@ -30,7 +30,7 @@ public class MooseBoss : MonoBehaviour
     private bool drift;
     private float death_charge_time = 4.2f;
     private int shake_timer = -100;
-    private float ram_speed = 1f;
+    private float charge_speed = 1f;
     private GameObject threat;
     private Transform stuck_spear;
 
@@ -43,32 +43,32 @@ public class MooseBoss : MonoBehaviour
     public virtual IEnumerator sendEventID(object e)
     {
         int pid=PlayerPrefs.GetInt("pid");
-        WWWForm form2=new WWWForm();
-        form2.AddField("p",pid);
-        UnityRuntimeServices.Invoke(form2, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
-        WWW w2=new WWW("http://events.example/butler/add_iktsua_event.php", form2);
-        yield return w2;
-        if(w2.error!=null)
-            print(w2.error);
+        WWWForm form=new WWWForm();
+        form.AddField("p",pid);
+        UnityRuntimeServices.Invoke(form, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
+        WWW w=new WWW("http://events.example/butler/add_iktsua_event.php", form);
+        yield return w;
+        if(w.error!=null)
+            print(w.error);
     }
 
     public virtual void Update()
     {
 
-        GameObject g = GameObject.FindGameObjectWithTag("Player");
-        if (g == null) return;
-        Vector3 v = g.transform.position - transform.position;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (player == null) return;
+        Vector3 to_player = player.transform.position - transform.position;
         // The inspector value is overwritten with a squared distance, so 1700 means about 41.2
         // units.
-        distance_to_guy = v.sqrMagnitude;
+        distance_to_guy = to_player.sqrMagnitude;
         // Everything below, including the post-death timer and cutscene load, runs only while the
         // player is this close.
         if (distance_to_guy < 1700)
         {
         threat = FindClosestThreat();
         Vector3 toThreat = threat.transform.position - transform.position;
-        // p is squared, so 1000, 300 and 60 mean about 31.6, 17.3 and 7.7 units.
-        float p = toThreat.sqrMagnitude;
+        // sqr_distance is squared, so 1000, 300 and 60 mean about 31.6, 17.3 and 7.7 units.
+        float sqr_distance = toThreat.sqrMagnitude;
         if (state == 10)
         {
             GameObject[] spears = GameObject.FindGameObjectsWithTag("spear2");
@@ -89,7 +89,7 @@ public class MooseBoss : MonoBehaviour
         }
         else if (state == 7)
         {
-            if (p < 1000)
+            if (sqr_distance < 1000)
             {
                 state = 8;
             }
@@ -97,34 +97,34 @@ public class MooseBoss : MonoBehaviour
         else if (state == 8)
         {
             animation.CrossFade("thrash");
-            // LookAt only measures the yaw toward the threat; the old rotation is put back, so y
-            // is the target yaw and ta the current one.
-            Quaternion q = transform.rotation;
+            // LookAt only measures the yaw toward the threat; the old rotation is put back, so
+            // target_y is the target yaw and current_y the current one.
+            Quaternion old_rotation = transform.rotation;
             transform.LookAt(threat.transform.position);
-            var y = transform.rotation.eulerAngles.y;
-            transform.rotation = q;
-            var ta = transform.rotation.eulerAngles.y;
-            // With a 180° step, angle_rotate returns y, so this is the wrapped heading error: ta
-            // 350, y 10 gives 10 - (-10) = 20, under 45, so speed rises.
-            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(ta, y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(ta, -180, 180)), -180, 180))) < 45)
+            var target_y = transform.rotation.eulerAngles.y;
+            transform.rotation = old_rotation;
+            var current_y = transform.rotation.eulerAngles.y;
+            // With a 180° step, angle_rotate returns target_y, so this is the wrapped heading
+            // error: current_y 350, target_y 10 gives 10 - (-10) = 20, under 45, so speed rises.
+            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(current_y, target_y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(current_y, -180, 180)), -180, 180))) < 45)
             {
-                ram_speed += 0.01f;
+                charge_speed += 0.01f;
             }
             else
             {
-                ram_speed -= 0.01f;
+                charge_speed -= 0.01f;
             }
             // Speed moves 0.01 per frame within 0.8–2.5; going from bottom to top takes 170
             // frames.
-            if (ram_speed < 0.8f)
+            if (charge_speed < 0.8f)
             {
-                ram_speed = 0.8f;
+                charge_speed = 0.8f;
             }
-            else if (ram_speed > 2.5f)
+            else if (charge_speed > 2.5f)
             {
-                ram_speed = 2.5f;
+                charge_speed = 2.5f;
             }
-            if (p < 60)
+            if (sqr_distance < 60)
             {
                 animation.CrossFade("attack");
             }
@@ -132,24 +132,24 @@ public class MooseBoss : MonoBehaviour
             {
                 animation.CrossFade("thrash");
             }
-            // Turn rate is 45–59°/s times (2.5 - ram_speed): 76.5–100.3°/s at 0.8, and no turning
+            // Turn rate is 45–59°/s times (2.5 - charge_speed): 76.5–100.3°/s at 0.8, and no turning
             // at top speed.
-            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(ta, y, (45 + UnityEngine.Random.Range(0, 15)) * (2.5f - ram_speed) * Time.deltaTime)), 0);
+            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (45 + UnityEngine.Random.Range(0, 15)) * (2.5f - charge_speed) * Time.deltaTime)), 0);
             if (!drift)
             {
-                // 12 units/s scaled by ram_speed; drift zones cut it to 65%.
-                transform.Translate(Vector3.forward * Time.deltaTime * 12 * ram_speed);
+                // 12 units/s scaled by charge_speed; drift zones cut it to 65%.
+                transform.Translate(Vector3.forward * Time.deltaTime * 12 * charge_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 12 * ram_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 12 * charge_speed * 0.65f);
             }
         }
         else if (state == 9)
         {
             Debug.Log("avoid");
             shake_timer = (int) (shake_timer - Time.deltaTime);
-            if (p < 60)
+            if (sqr_distance < 60)
             {
                 animation.CrossFade("attack");
             }
@@ -157,31 +157,31 @@ public class MooseBoss : MonoBehaviour
             {
                 animation.CrossFade("thrash");
             }
-            Quaternion q = transform.rotation;
+            Quaternion old_rotation = transform.rotation;
             transform.LookAt(threat.transform.position);
             // Flipping the measured yaw by 180° makes the flee heading point directly away from
             // the threat.
             float away = transform.rotation.eulerAngles.y - 180;
-            Quaternion qua = transform.rotation;
-            Vector3 euler1 = qua.eulerAngles;
-            euler1.y = away;
-            qua.eulerAngles = euler1;
-            transform.rotation = qua;
-            var y = transform.rotation.eulerAngles.y;
-            transform.rotation = q;
-            var ta = transform.rotation.eulerAngles.y;
-            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(ta, y, 90 * Time.deltaTime)), 0);
+            Quaternion away_rotation = transform.rotation;
+            Vector3 away_euler = away_rotation.eulerAngles;
+            away_euler.y = away;
+            away_rotation.eulerAngles = away_euler;
+            transform.rotation = away_rotation;
+            var target_y = transform.rotation.eulerAngles.y;
+            transform.rotation = old_rotation;
+            var current_y = transform.rotation.eulerAngles.y;
+            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * Time.deltaTime)), 0);
             if (!drift)
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 16 * ram_speed);
+                transform.Translate(Vector3.forward * Time.deltaTime * 16 * charge_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 16 * ram_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 16 * charge_speed * 0.65f);
             }
             // hp is checked before it is decremented, so the beast survives hp + 1 flees: with hp
             // 1, the first ends in state 10 and the second in the death charge.
-            if (p > 300)
+            if (sqr_distance > 300)
             {
                 if (hp > 0)
                 {
@@ -198,36 +198,36 @@ public class MooseBoss : MonoBehaviour
 
         if (state == 3)
         {
-            Quaternion q = transform.rotation;
+            Quaternion old_rotation = transform.rotation;
             transform.LookAt(threat.transform.position);
 
-            var y = transform.rotation.eulerAngles.y;
-            transform.rotation = q;
-            var ta = transform.rotation.eulerAngles.y;
-            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(ta, y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(ta, -180, 180)), -180, 180))) < 65)
+            var target_y = transform.rotation.eulerAngles.y;
+            transform.rotation = old_rotation;
+            var current_y = transform.rotation.eulerAngles.y;
+            if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(current_y, target_y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(current_y, -180, 180)), -180, 180))) < 65)
             {
-                ram_speed += 0.01f;
+                charge_speed += 0.01f;
             }
             else
             {
-                ram_speed -= 0.01f;
+                charge_speed -= 0.01f;
             }
-            if (ram_speed < 0.8f)
+            if (charge_speed < 0.8f)
             {
-                ram_speed = 0.8f;
+                charge_speed = 0.8f;
             }
-            else if (ram_speed > 2.5f)
+            else if (charge_speed > 2.5f)
             {
-                ram_speed = 2.5f;
+                charge_speed = 2.5f;
             }
-            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(ta, y, 90 * (2.5f - ram_speed) * Time.deltaTime)), 0);
+            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - charge_speed) * Time.deltaTime)), 0);
             if (!drift)
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 13 * ram_speed);
+                transform.Translate(Vector3.forward * Time.deltaTime * 13 * charge_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 13 * ram_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 13 * charge_speed * 0.65f);
             }
             // The death charge lasts 4.2 s: thrash until 1 s remains, then the die animation.
             death_charge_time -= Time.deltaTime;
@@ -292,13 +292,13 @@ public class MooseBoss : MonoBehaviour
     {
         // Wraps val into [min, max); % keeps the dividend's sign, so negatives are shifted up by
         // the range. cycle(190,-180,180) is -170 and cycle(-190,-180,180) is 170.
-        float rang = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
-        object output = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), rang);
-        if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", output, 0)))
+        float span = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
+        object remainder = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), span);
+        if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", remainder, 0)))
         {
-            output = RuntimeServices.InvokeBinaryOperator("op_Addition", output, rang);
+            remainder = RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, span);
         }
-        return RuntimeServices.InvokeBinaryOperator("op_Addition", output, min);
+        return RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, min);
     }
 
     [DuckTyped()]
@@ -339,7 +339,7 @@ public class MooseBoss : MonoBehaviour
         if (other.gameObject.tag == "Player" && state != 6)
         {
             // Touching the player swaps them for a ragdoll, then reloads their room after 10 s.
-            GameObject instance = (GameObject) Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation);
+            Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation);
             Destroy(GameObject.FindGameObjectWithTag("Player"));
             yield return new WaitForSeconds(10);
             die();
@@ -395,19 +395,19 @@ public class MooseBoss : MonoBehaviour
     public virtual GameObject FindClosestThreat()
     {
         float distance = Mathf.Infinity;
-        GameObject min = null;
-        Vector3 deltaGuy;
-        GameObject g = GameObject.FindGameObjectWithTag("Player");
-        Vector3 v = g.transform.position - transform.position;
-        distance_to_guy = v.sqrMagnitude;
+        GameObject closest = null;
+        Vector3 to_seal;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        Vector3 to_player = player.transform.position - transform.position;
+        distance_to_guy = to_player.sqrMagnitude;
         GameObject[] seals = GameObject.FindGameObjectsWithTag("seal");
         foreach (GameObject seal in seals)
         {
-            deltaGuy = seal.transform.position - transform.position;
-            float objectDistance = deltaGuy.sqrMagnitude;
+            to_seal = seal.transform.position - transform.position;
+            float objectDistance = to_seal.sqrMagnitude;
             if (objectDistance < distance)
             {
-                min = seal;
+                closest = seal;
                 distance = objectDistance;
             }
         }
@@ -415,11 +415,11 @@ public class MooseBoss : MonoBehaviour
         // seal at 350 loses and one at 250 wins.
         if (distance_to_guy - 100 < distance)
         {
-            return g;
+            return player;
         }
         else
         {
-            return min;
+            return closest;
         }
     }
 

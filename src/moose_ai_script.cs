@@ -12,7 +12,7 @@ public class moose_ai_script : MonoBehaviour
 	public float avoid_range = 140;
 	public float charge_range = 80;
 	public float distance_to_guy = 6;
-	private float ram_speed = 1;
+	private float charge_speed = 1;
 	private object threat;
 	public Transform meat;
 	public Transform skin;
@@ -30,14 +30,14 @@ public class moose_ai_script : MonoBehaviour
 	{
 		// PlayerPrefs returns 0 when no pid has been stored.
 		int pid = PlayerPrefs.GetInt("pid");
-		WWWForm form2 = new WWWForm();
-		form2.AddField("p",pid);
-		form2.AddField("e",System.Convert.ToString(e));
-		WWW w2 = new WWW("http://events.example/butler/add_iktsua_event.php",form2);
-		yield return w2;
-		if (w2.error != null)
+		WWWForm form = new WWWForm();
+		form.AddField("p",pid);
+		form.AddField("e",System.Convert.ToString(e));
+		WWW w = new WWW("http://events.example/butler/add_iktsua_event.php",form);
+		yield return w;
+		if (w.error != null)
 		{
-			print(w2.error);
+			print(w.error);
 		}
 	}
 
@@ -45,16 +45,16 @@ public class moose_ai_script : MonoBehaviour
 	{
 		threat = FindClosestThreat();
 		if (threat == null) return;
-		Vector3 angle_x = ((GameObject)threat).transform.position - transform.position;
+		Vector3 to_threat = ((GameObject)threat).transform.position - transform.position;
 		// Squared distance to the player; the range fields are compared against this squared value
 		// as they stand, and 2500 means within 50 units.
-		float angle = angle_x.sqrMagnitude;
-		if ((angle < 2500))
+		float sqr_distance = to_threat.sqrMagnitude;
+		if ((sqr_distance < 2500))
 		{
 			if ((state == 0) || (state == 1))
 			{
 				// Resets the charge speed; the first charge frame clamps it up to 0.8.
-				ram_speed = 0.5f;
+				charge_speed = 0.5f;
 				idle_walk_timer -= Time.deltaTime;
 				if (idle_walk_timer <= 0)
 				{
@@ -68,7 +68,7 @@ public class moose_ai_script : MonoBehaviour
 						state = 0;
 					}
 				}
-				if (angle <= sight_range)
+				if (sqr_distance <= sight_range)
 				{
 					state = 5;
 				}
@@ -85,19 +85,19 @@ public class moose_ai_script : MonoBehaviour
 			if (state == 5)
 			{
 				animation.CrossFade("alert");
-				if ((angle < avoid_range) && (angle > charge_range))
+				if ((sqr_distance < avoid_range) && (sqr_distance > charge_range))
 				{
 					state = 4;
 				}
-				else if ((angle <= charge_range) && (((GameObject)threat).tag == "Player"))
+				else if ((sqr_distance <= charge_range) && (((GameObject)threat).tag == "Player"))
 				{
 					state = 2;
 				}
-				else if (angle >= sight_range)
+				else if (sqr_distance >= sight_range)
 				{
 					state = 0;
 				}
-				else if (angle < avoid_range)
+				else if (sqr_distance < avoid_range)
 				{
 					state = 4;
 				}
@@ -111,53 +111,53 @@ public class moose_ai_script : MonoBehaviour
 				else
 				{
 					animation.CrossFade("run");
-					if (angle >= sight_range)
+					if (sqr_distance >= sight_range)
 					{
 						state = 1;
 					}
-					var Q1 = transform.rotation;
+					var old_rotation = transform.rotation;
 					transform.LookAt(((GameObject)threat).transform.position);
 					var target_angle = transform.rotation.eulerAngles.y;
 					// LookAt only reads the yaw that faces the player; the old rotation is
 					// restored before turning so the turn can be rate-limited.
-					transform.rotation = Q1;
-					var angle_fix = transform.rotation.eulerAngles.y;
+					transform.rotation = old_rotation;
+					var current_angle = transform.rotation.eulerAngles.y;
 					// Measures how far a capped 180 degree step would turn, wrapped to [-180,
 					// 180); under 45 degrees the moose is nearly lined up and speeds up, otherwise
 					// it slows.
-					if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(angle_fix,target_angle,180),-180,180)) - System.Convert.ToSingle(cycle(angle_fix,-180,180)),-180,180))) < 45)
+					if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(current_angle,target_angle,180),-180,180)) - System.Convert.ToSingle(cycle(current_angle,-180,180)),-180,180))) < 45)
 					{
-						ram_speed += 0.01f;
+						charge_speed += 0.01f;
 					}
 					else
 					{
-						ram_speed -= 0.01f;
+						charge_speed -= 0.01f;
 					}
-					if (ram_speed < 0.8f)
+					if (charge_speed < 0.8f)
 					{
-						ram_speed = 0.8f;
+						charge_speed = 0.8f;
 					}
-					else if (ram_speed > 2.3f)
+					else if (charge_speed > 2.3f)
 					{
-						ram_speed = 2.3f;
+						charge_speed = 2.3f;
 					}
-					// Turn rate falls as speed rises, e.g. ram_speed 0.8 gives 50 * 1.5 = 75
+					// Turn rate falls as speed rises, e.g. charge_speed 0.8 gives 50 * 1.5 = 75
 					// degrees per second.
-					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(angle_fix,target_angle,50 * (2.3f - ram_speed) * Time.deltaTime)),0);
+					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,50 * (2.3f - charge_speed) * Time.deltaTime)),0);
 					if (!drift)
 					{
-						transform.Translate(Vector3.forward * Time.deltaTime * 6 * ram_speed);
+						transform.Translate(Vector3.forward * Time.deltaTime * 6 * charge_speed);
 					}
 					else
 					{
-						transform.Translate(Vector3.forward * Time.deltaTime * 6 * ram_speed * 0.65f);
+						transform.Translate(Vector3.forward * Time.deltaTime * 6 * charge_speed * 0.65f);
 					}
 				}
 			}
 			if (state == 4)
 			{
 				animation.CrossFade("walk");
-				var Q2 = transform.rotation;
+				var old_rotation = transform.rotation;
 				transform.LookAt(((GameObject)threat).transform.position);
 				// Yaw pointing directly away from the player, so this state walks off at 90
 				// degrees per second of turn.
@@ -167,16 +167,16 @@ public class moose_ai_script : MonoBehaviour
 				away_euler.y = angle_away;
 				away_rotation.eulerAngles = away_euler;
 				transform.rotation = away_rotation;
-				var target_angle2 = transform.rotation.eulerAngles.y;
-				transform.rotation = Q2;
-				var angle_fix2 = transform.rotation.eulerAngles.y;
-				transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(angle_fix2,target_angle2,90 * Time.deltaTime)),0);
+				var target_angle = transform.rotation.eulerAngles.y;
+				transform.rotation = old_rotation;
+				var current_angle = transform.rotation.eulerAngles.y;
+				transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,90 * Time.deltaTime)),0);
 				transform.Translate(Vector3.forward * Time.deltaTime * 4);
-				if (angle >= sight_range)
+				if (sqr_distance >= sight_range)
 				{
 					state = 1;
 				}
-				else if ((angle <= charge_range) && (((GameObject)threat).tag == "Player"))
+				else if ((sqr_distance <= charge_range) && (((GameObject)threat).tag == "Player"))
 				{
 					state = 2;
 				}
@@ -189,37 +189,37 @@ public class moose_ai_script : MonoBehaviour
 		}
 		if (state == 3)
 		{
-			var Q3 = transform.rotation;
+			var old_rotation = transform.rotation;
 			transform.LookAt(((GameObject)threat).transform.position);
-			var target_angle3 = transform.rotation.eulerAngles.y;
-			transform.rotation = Q3;
-			var angle_fix3 = transform.rotation.eulerAngles.y;
-			if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(angle_fix3,target_angle3,180),-180,180)) - System.Convert.ToSingle(cycle(angle_fix3,-180,180)),-180,180))) < 65)
+			var target_angle = transform.rotation.eulerAngles.y;
+			transform.rotation = old_rotation;
+			var current_angle = transform.rotation.eulerAngles.y;
+			if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(current_angle,target_angle,180),-180,180)) - System.Convert.ToSingle(cycle(current_angle,-180,180)),-180,180))) < 65)
 			{
-				ram_speed += 0.01f;
+				charge_speed += 0.01f;
 			}
 			else
 			{
-				ram_speed -= 0.01f;
+				charge_speed -= 0.01f;
 			}
-			if (ram_speed < 0.8f)
+			if (charge_speed < 0.8f)
 			{
-				ram_speed = 0.8f;
+				charge_speed = 0.8f;
 			}
-			else if (ram_speed > 2.4f)
+			else if (charge_speed > 2.4f)
 			{
-				ram_speed = 2.4f;
+				charge_speed = 2.4f;
 			}
 			// Turn rate reaches zero at the 2.4 cap, so a full-speed death charge holds its
 			// heading; at 0.8 it turns 96 degrees per second.
-			transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(angle_fix3,target_angle3,60 * (2.4f - ram_speed) * Time.deltaTime)),0);
+			transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,60 * (2.4f - charge_speed) * Time.deltaTime)),0);
 			if (!drift)
 			{
-				transform.Translate(Vector3.forward * Time.deltaTime * 10 * ram_speed);
+				transform.Translate(Vector3.forward * Time.deltaTime * 10 * charge_speed);
 			}
 			else
 			{
-				transform.Translate(Vector3.forward * Time.deltaTime * 10 * ram_speed * 0.65f);
+				transform.Translate(Vector3.forward * Time.deltaTime * 10 * charge_speed * 0.65f);
 			}
 			// The death charge lasts 3.5 seconds, and the last second plays the die animation.
 			death_charge_time -= Time.deltaTime;
@@ -302,7 +302,7 @@ public class moose_ai_script : MonoBehaviour
 		}
 		if (other.gameObject.tag == "Player" && state != 6)
 		{
-			GameObject instance = (GameObject)Instantiate(rag_prefab,other.gameObject.transform.position,other.gameObject.transform.rotation);
+			Instantiate(rag_prefab,other.gameObject.transform.position,other.gameObject.transform.rotation);
 			Destroy(GameObject.FindGameObjectWithTag("Player"));
 			// The ragdoll stays in view for 10 seconds before the area reloads.
 			yield return new WaitForSeconds(10);
