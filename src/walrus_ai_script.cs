@@ -25,7 +25,7 @@ public class walrus_ai_script : MonoBehaviour
 	public float avoid_range = 140f;
 	public float charge_range = 80f;
 	public float distance_to_guy = 6f;
-	private float ram_speed = 1f;
+	private float charge_speed = 1f;
 	private object threat;
 	private bool die_sound_played;
 	private Transform stuck_spear;
@@ -84,15 +84,15 @@ public class walrus_ai_script : MonoBehaviour
 		if (threat == null) return;
 		// Ranges are compared against the squared distance, so sight_range 200 means about 14
 		// world units, not 200.
-		object key = RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(threat, "transform"), "position"), transform.position);
-		object sqr_dist = UnityRuntimeServices.GetProperty(key, "sqrMagnitude");
+		object distance_vector = RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(threat, "transform"), "position"), transform.position);
+		object sqr_dist = UnityRuntimeServices.GetProperty(distance_vector, "sqrMagnitude");
 		// Beyond a squared distance of 2000 (about 45 units) all behaviour stops, except the dying
 		// charge and dead states.
 		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_dist, 2000)))
 		{
 			if (state == 0 || state == 1)
 			{
-				ram_speed = 0.5f;
+				charge_speed = 0.5f;
 				idle_walk_timer -= Time.deltaTime;
 				// When the timer runs out the walrus toggles between idling and wandering and
 				// picks a new 10 to 20 second period.
@@ -207,27 +207,27 @@ public class walrus_ai_script : MonoBehaviour
 					// speeds up, otherwise it slows, so sharp turns cost speed.
 					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 180), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 45)))
 					{
-						ram_speed += 0.01f;
+						charge_speed += 0.01f;
 					}
 					else
 					{
-						ram_speed -= 0.01f;
+						charge_speed -= 0.01f;
 					}
 
 					// Charge speed stays between 0.8 and 2.2.
-					if (!(ram_speed >= 0.8f))
+					if (!(charge_speed >= 0.8f))
 					{
-						ram_speed = 0.8f;
+						charge_speed = 0.8f;
 					}
-					else if (!(ram_speed <= 2.2f))
+					else if (!(charge_speed <= 2.2f))
 					{
-						ram_speed = 2.2f;
+						charge_speed = 2.2f;
 					}
 
 					// Turn rate falls as speed rises: at 0.8 it is 70 degrees per second, at 2.2
 					// it is 0.
-					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2.2f - ram_speed) * Time.deltaTime)), 0);
-					transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * ram_speed);
+					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2.2f - charge_speed) * Time.deltaTime)), 0);
+					transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * charge_speed);
 				}
 			}
 
@@ -288,25 +288,25 @@ public class walrus_ai_script : MonoBehaviour
 			// Same steering as the charge, but with a 65 degree margin.
 			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 180), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 65)))
 			{
-				ram_speed += 0.01f;
+				charge_speed += 0.01f;
 			}
 			else
 			{
-				ram_speed -= 0.01f;
+				charge_speed -= 0.01f;
 			}
 
-			if (!(ram_speed >= 0.8f))
+			if (!(charge_speed >= 0.8f))
 			{
-				ram_speed = 0.8f;
+				charge_speed = 0.8f;
 			}
-			else if (!(ram_speed <= 2.5f))
+			else if (!(charge_speed <= 2.5f))
 			{
-				ram_speed = 2.5f;
+				charge_speed = 2.5f;
 			}
 
 			// Speed here is capped at 2.5, so the turn rate falls to zero at top speed.
-			transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 105 * (2.5f - ram_speed) * Time.deltaTime)), 0);
-			transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * ram_speed);
+			transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 105 * (2.5f - charge_speed) * Time.deltaTime)), 0);
+			transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * charge_speed);
 			// The dying charge lasts 3 seconds: running until 1 second is left, then the death
 			// animation, and at 0.1 seconds the drops appear.
 			death_charge_time -= Time.deltaTime;
@@ -358,13 +358,13 @@ public class walrus_ai_script : MonoBehaviour
 	{
 		// The span is rounded, so a range that is not whole-numbered wraps on a rounded period.
 		float delta = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
-		object val2 = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), delta);
-		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", val2, 0)))
+		object remainder = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), delta);
+		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", remainder, 0)))
 		{
-			val2 = RuntimeServices.InvokeBinaryOperator("op_Addition", val2, delta);
+			remainder = RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, delta);
 		}
 
-		return RuntimeServices.InvokeBinaryOperator("op_Addition", val2, min);
+		return RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, min);
 	}
 
 	/// <summary>
@@ -461,7 +461,7 @@ public class walrus_ai_script : MonoBehaviour
 	public virtual GameObject FindClosestThreat()
 	{
 		float distance = float.PositiveInfinity;
-		object currentPos = null;
+		object offset = null;
 		object currentDist = null;
 		GameObject closest = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
@@ -482,8 +482,8 @@ public class walrus_ai_script : MonoBehaviour
 		items = items.Concat(dogs);
 		foreach (GameObject item in items)
 		{
-			currentPos = item.transform.position - transform.position;
-			currentDist = UnityRuntimeServices.GetProperty(currentPos, "sqrMagnitude");
+			offset = item.transform.position - transform.position;
+			currentDist = UnityRuntimeServices.GetProperty(offset, "sqrMagnitude");
 			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", currentDist, distance)))
 			{
 				closest = item;

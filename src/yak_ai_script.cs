@@ -20,7 +20,7 @@ public class yak_ai_script : MonoBehaviour
 	public float avoid_range = 140f;
 	public float charge_range = 80f;
 	public float distance_to_guy = 6f;
-	float ram_speed = 1f;
+	float charge_speed = 1f;
 	GameObject threat;
 	object yak_buddy;
 	public Transform meat;
@@ -95,16 +95,16 @@ if(sense)
     threat = FindClosestThreat();
 	if (threat == null) return;
 	
-	var sqrDistToOwner = (threat.transform.position - transform.position).sqrMagnitude;
+	var sqrDistToThreat = (threat.transform.position - transform.position).sqrMagnitude;
 
 	
 // A threat with a squared distance over 12500 (about 112 units away) sends a live yak back to
 // idle.
-if(sqrDistToOwner< 12500)
+if(sqrDistToThreat< 12500)
 {
 	if(state==0 || state==1)
 	{
-		ram_speed = .5f;
+		charge_speed = .5f;
 		idle_walk_timer -= Time.deltaTime;
 		if(idle_walk_timer<=0)
 		{
@@ -114,7 +114,7 @@ if(sqrDistToOwner< 12500)
 			else state = 0;
 		}
 		// From idle or walk, a threat inside the scaled sight radius moves the yak to alert.
-		if(sqrDistToOwner<= (sight_range +random_range)*scale)
+		if(sqrDistToThreat<= (sight_range +random_range)*scale)
 			state = 5;
 		if(state == 0)
 		{
@@ -139,27 +139,27 @@ if(sqrDistToOwner< 12500)
 	    alerted = true;
 		animation.CrossFade("run");
 		// The yak briefly turns to face the herd mate to read the wanted yaw, then restores its
-		// rotation. After this, curRot holds the wanted yaw and goalRot holds the present yaw.
-		var threatRotation5 = transform.rotation;
+		// rotation. After this, goalRot holds the wanted yaw and curRot holds the present yaw.
+		var oldRotation = transform.rotation;
 		if(yak_buddy is GameObject) transform.forward = ((GameObject)yak_buddy).transform.forward;
-		var curRot = transform.rotation.eulerAngles.y;
-		transform.rotation = threatRotation5;
 		var goalRot = transform.rotation.eulerAngles.y;
+		transform.rotation = oldRotation;
+		var curRot = transform.rotation.eulerAngles.y;
 		// This is the heading gap between the present and wanted yaw. Under 45 degrees the yak
 		// speeds up; otherwise it slows.
-		if(Mathf.Abs(cycle(cycle(angle_rotate(goalRot, curRot, 180), -180, 180)- cycle( goalRot, -180, 180), -180, 180))< 45) ram_speed+= Time.deltaTime;
-		else ram_speed-= .01f;
-		if(ram_speed<scale*.8f)
-			ram_speed = scale*.8f;
-		else if(ram_speed> scale*2.2f)
-			ram_speed = scale*2.2f;
-		// Turning gets slower as speed nears its cap. At scale 1 and ram_speed 2.2, the turn step
-		// is 0.
-		transform.rotation= Quaternion.Euler(0, angle_rotate(goalRot, curRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
+		if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) charge_speed+= Time.deltaTime;
+		else charge_speed-= .01f;
+		if(charge_speed<scale*.8f)
+			charge_speed = scale*.8f;
+		else if(charge_speed> scale*2.2f)
+			charge_speed = scale*2.2f;
+		// Turning gets slower as speed nears its cap. At scale 1 and charge_speed 2.2, the turn
+		// step is 0.
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*8f*ram_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*8f*charge_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*8f*ram_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*8f*charge_speed*.65f);
 	}
 	
 	if(state ==5)
@@ -173,13 +173,13 @@ if(sqrDistToOwner< 12500)
 		animation.CrossFade("alert");
 		// Check order matters. The flee band is tested before the charge band, and only the player
 		// is charged.
-		if(sqrDistToOwner<scale*(random_range+avoid_range) && sqrDistToOwner> scale*(charge_range+random_range))
+		if(sqrDistToThreat<scale*(random_range+avoid_range) && sqrDistToThreat> scale*(charge_range+random_range))
 			state = 4;
-		else if(sqrDistToOwner<=scale*(charge_range+random_range) && threat.tag == "Player")
+		else if(sqrDistToThreat<=scale*(charge_range+random_range) && threat.tag == "Player")
 			state= 2;
-		else if(sqrDistToOwner>=scale*(random_range+sight_range))
+		else if(sqrDistToThreat>=scale*(random_range+sight_range))
 			state=0;
-		else if(sqrDistToOwner<scale*(random_range+avoid_range))
+		else if(sqrDistToThreat<scale*(random_range+avoid_range))
 			state = 4;
 	}
 	else alert_sound_played=false;
@@ -195,58 +195,58 @@ if(sqrDistToOwner< 12500)
 		else
 		{
 			animation.CrossFade("run");
-			if (sqrDistToOwner>= scale*(sight_range +random_range))
+			if (sqrDistToThreat>= scale*(sight_range +random_range))
 			  state = 1;
-		var threatRotation2 = transform.rotation;
+		var oldRotation = transform.rotation;
 		transform.LookAt(threat.transform.position);
-		var curRot = transform.rotation.eulerAngles.y;
-		transform.rotation = threatRotation2;
 		var goalRot = transform.rotation.eulerAngles.y;
-		 if(Mathf.Abs(cycle(cycle(angle_rotate(goalRot, curRot, 180), -180, 180)- cycle( goalRot, -180, 180), -180, 180))< 45) ram_speed+= .01f;
-		else ram_speed-= .01f;
-		if(ram_speed<scale*.8f)
-			ram_speed = scale*.8f;
-		else if(ram_speed> scale*2.2f)
-			ram_speed = scale*2.2f;
-		transform.rotation= Quaternion.Euler(0, angle_rotate(goalRot, curRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
+		transform.rotation = oldRotation;
+		var curRot = transform.rotation.eulerAngles.y;
+		 if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) charge_speed+= .01f;
+		else charge_speed-= .01f;
+		if(charge_speed<scale*.8f)
+			charge_speed = scale*.8f;
+		else if(charge_speed> scale*2.2f)
+			charge_speed = scale*2.2f;
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
 		}
 	}
 	else if(state==4)
 	{
 		//Turn away from threat and run away
 		animation.CrossFade("run");
-		var threatRotation = transform.rotation;
+		var oldRotation = transform.rotation;
 		transform.LookAt(threat.transform.position);
 		// Flee aims 180 degrees away from the threat.
-		var something = transform.rotation.eulerAngles.y - 180;
+		var awayAngle = transform.rotation.eulerAngles.y - 180;
 		Vector3 turnedAngles = transform.rotation.eulerAngles;
-		turnedAngles.y = something;
+		turnedAngles.y = awayAngle;
 		transform.rotation = Quaternion.Euler(turnedAngles);
-		var curRot = transform.rotation.eulerAngles.y;
-		transform.rotation = threatRotation;
 		var goalRot = transform.rotation.eulerAngles.y;
-		if(Mathf.Abs(cycle(cycle(angle_rotate(goalRot, curRot, 180), -180, 180)- cycle( goalRot, -180, 180), -180, 180))< 45)
-		 { ram_speed+= Time.deltaTime; alerted = true;}
-		if(ram_speed<scale*.8f)
-			ram_speed = scale*.8f;
-		else if(ram_speed> scale*2.2f)
-			ram_speed = scale*2.2f;
-		transform.rotation= Quaternion.Euler(0, angle_rotate(goalRot, curRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
+		transform.rotation = oldRotation;
+		var curRot = transform.rotation.eulerAngles.y;
+		if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45)
+		 { charge_speed+= Time.deltaTime; alerted = true;}
+		if(charge_speed<scale*.8f)
+			charge_speed = scale*.8f;
+		else if(charge_speed> scale*2.2f)
+			charge_speed = scale*2.2f;
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
 		// Once far enough away, the yak calms down and walks.
-		if(sqrDistToOwner>= scale*(sight_range +random_range))
+		if(sqrDistToThreat>= scale*(sight_range +random_range))
 		{
 			state = 1;
 			alerted = false;
 		}
-		else if(sqrDistToOwner<=scale*(random_range+charge_range) && threat.tag == "Player")
+		else if(sqrDistToThreat<=scale*(random_range+charge_range) && threat.tag == "Player")
 			state= 2;
 		
 	}
@@ -260,22 +260,22 @@ else if (!(state == 6 || state == 3))
 
 if (state == 3)
 {
-	var threatRotation3 = transform.rotation;
+	var oldRotation = transform.rotation;
 	transform.LookAt(threat.transform.position);
-	var curRotx = transform.rotation.eulerAngles.y;
-	transform.rotation = threatRotation3;
 	var goalRotx = transform.rotation.eulerAngles.y;
-	if(Mathf.Abs(cycle(cycle(angle_rotate(goalRotx, curRotx, 180), -180, 180)- cycle( goalRotx, -180, 180), -180, 180))< 65) ram_speed+= .01f;
-	else ram_speed-= .01f;
-	if(ram_speed<scale*.8f)
-		ram_speed = scale*.8f;
-	else if(ram_speed> scale*2.5f)
-		ram_speed = scale*2.5f;
-	transform.rotation= Quaternion.Euler(0, angle_rotate(goalRotx, curRotx, 105*(scale*2.5f-ram_speed)* Time.deltaTime), 0);
+	transform.rotation = oldRotation;
+	var curRotx = transform.rotation.eulerAngles.y;
+	if(Mathf.Abs(cycle(cycle(angle_rotate(curRotx, goalRotx, 180), -180, 180)- cycle( curRotx, -180, 180), -180, 180))< 65) charge_speed+= .01f;
+	else charge_speed-= .01f;
+	if(charge_speed<scale*.8f)
+		charge_speed = scale*.8f;
+	else if(charge_speed> scale*2.5f)
+		charge_speed = scale*2.5f;
+	transform.rotation= Quaternion.Euler(0, angle_rotate(curRotx, goalRotx, 105*(scale*2.5f-charge_speed)* Time.deltaTime), 0);
 	if(!drift)
-	transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
+	transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
 	else
-	transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
+	transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
 	// The speared yak charges for about 3 seconds. It switches to the die animation with 1 second
 	// left.
 	death_charge_time-=Time.deltaTime;
@@ -354,8 +354,7 @@ public void OnCollisionEnter (Collision other)
 	
 	if(other.gameObject.tag=="Player" && state !=6)
 	{
-		GameObject instantiatedRagdollGameObject; 
-		instantiatedRagdollGameObject = (GameObject)Instantiate(rag_prefab,other.gameObject.transform.position ,other.gameObject.transform.rotation); 
+		Instantiate(rag_prefab,other.gameObject.transform.position ,other.gameObject.transform.rotation); 
 	//destroy the player 
 		Destroy(GameObject.FindGameObjectWithTag("Player"));
 	}
@@ -391,19 +390,19 @@ public object FindClosestHerdMember () {
 	// Find all game objects with tag yak
 	float minDist = Mathf.Infinity;
 
-	Vector3 curBuddy;
+	Vector3 toBuddy;
 	GameObject closest = null;
-	float curDest;
+	float buddyDist;
 	// Squared distances are enough here, since only the order of distances matters.
-	foreach (GameObject gameObj in GameObject.FindGameObjectsWithTag ("yak")) {
-		if(gameObj == this.gameObject)
+	foreach (GameObject yak in GameObject.FindGameObjectsWithTag ("yak")) {
+		if(yak == this.gameObject)
 			continue;
-		    curBuddy = gameObj.transform.position - transform.position;
-		    curDest = curBuddy.sqrMagnitude;
+		    toBuddy = yak.transform.position - transform.position;
+		    buddyDist = toBuddy.sqrMagnitude;
 		    
-		if (curDest < minDist) {
-			closest = gameObj;
-			minDist = curDest;
+		if (buddyDist < minDist) {
+			closest = yak;
+			minDist = buddyDist;
 		}
 	}
 	return (closest)?(object)closest:false;
@@ -411,8 +410,8 @@ public object FindClosestHerdMember () {
 
 public GameObject FindClosestThreat () {
 	float minDist = Mathf.Infinity;
-	float dest2;
-	GameObject closest2=null;
+	float threatDist;
+	GameObject closest=null;
 	GameObject mainCharacter = GameObject.FindGameObjectWithTag ("Player");
 	if (mainCharacter == null) return null;
 	Vector3 curThreat = mainCharacter.transform.position - transform.position;
@@ -426,16 +425,16 @@ public GameObject FindClosestThreat () {
 	GameObject[] dogs;
     wolves = GameObject.FindGameObjectsWithTag("wolf");
 	dogs = GameObject.FindGameObjectsWithTag("dog");
-	 foreach (GameObject gameObj2 in Enumerable.Concat(wolves, dogs)) {
-		    curThreat = gameObj2.transform.position - transform.position;
-		    dest2 = curThreat.sqrMagnitude;
+	 foreach (GameObject candidate in Enumerable.Concat(wolves, dogs)) {
+		    curThreat = candidate.transform.position - transform.position;
+		    threatDist = curThreat.sqrMagnitude;
 		    
-		if (dest2 < minDist) {
-			closest2 = gameObj2;
-			minDist = dest2;
+		if (threatDist < minDist) {
+			closest = candidate;
+			minDist = threatDist;
 		}
 	}
 	// If no wolf or dog exists, minDist stays infinite and the player is returned.
-	return (distance_to_guy < minDist)?mainCharacter:closest2;
+	return (distance_to_guy < minDist)?mainCharacter:closest;
 }
 }
