@@ -18,7 +18,7 @@ public float avoid_range= 140f;
 public float charge_range= 80f;
 public float distance_to_guy= 6f;
 private int shake_timer= -100;
-private float ram_speed= 1f;
+private float charge_speed= 1f;
 private object threat;
 private Transform stuck_spear;
 public Transform meat;
@@ -41,20 +41,20 @@ state= 7;
 /// </summary>
 public virtual IEnumerator  sendEventID ( object e ){
 var pid= (PlayerPrefs.GetInt("pid"));
-var form2= (new WWWForm());
-form2.AddField("p",pid);
-RuntimeServices.Invoke(form2, "AddField", new object[]{ "e", e });
-var w2= new WWW("http://stats.example/butler/add_iktsua_event.php",form2);
-yield return w2;
-if(w2.error != null) {
-print(w2.error);
+var form= (new WWWForm());
+form.AddField("p",pid);
+RuntimeServices.Invoke(form, "AddField", new object[]{ "e", e });
+var w= new WWW("http://stats.example/butler/add_iktsua_event.php",form);
+yield return w;
+if(w.error != null) {
+print(w.error);
 }
  }
 public virtual void  Update (){
 threat= FindClosestThreat();
 if(threat == null) return;
-var distance_vector_squared = ((GameObject)threat).transform.position - transform.position;
-var distance_squared= distance_vector_squared.sqrMagnitude;
+var distance_vector = ((GameObject)threat).transform.position - transform.position;
+var distance_squared= distance_vector.sqrMagnitude;
 if(state == 10) {
 // Retagged so the search below also finds the spear stuck in this bear.
 stuck_spear.tag= "spear2";
@@ -65,10 +65,9 @@ state= 8;
 // Every "spear2" object is destroyed and one loose spear is left at the bear's position before it
 // charges again.
 var index= 0;
-var spear_array= spears;
-var count= spear_array.Length;
+var count= spears.Length;
 for (;index <count; index++){
-Destroy(spear_array[index].gameObject);
+Destroy(spears[index].gameObject);
  }
 Instantiate(spear_stuck, transform.position, Quaternion.identity);
 state= 8;
@@ -86,21 +85,21 @@ animation.CrossFade("bear_run");
 // rate-limited.
 var old_rotation= transform.rotation;
 transform.LookAt(((GameObject)threat).transform.position);
-var angle= transform.rotation.eulerAngles.y;
+var target_y= transform.rotation.eulerAngles.y;
 transform.rotation= old_rotation;
-var target= transform.rotation.eulerAngles.y;
+var current_y= transform.rotation.eulerAngles.y;
 // Speeds up while heading within 45° of the threat and slows otherwise, by 0.01 per frame, so 145
 // frames from 0.8 to 2.25.
-if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(target, angle, 180), -180, 180), cycle(target, -180, 180)), -180, 180))) < 45) {
-ram_speed += 0.01f;
+if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(current_y, target_y, 180), -180, 180), cycle(current_y, -180, 180)), -180, 180))) < 45) {
+charge_speed += 0.01f;
 } else {
-ram_speed -= 0.01f;
+charge_speed -= 0.01f;
 }
-if(ram_speed < 0.8f) {
-ram_speed= 0.8f;
+if(charge_speed < 0.8f) {
+charge_speed= 0.8f;
 } else {
-if(ram_speed > 2.25f) {
-ram_speed= 2.25f;
+if(charge_speed > 2.25f) {
+charge_speed= 2.25f;
 }
 }
 // Squared 60 is about 7.7 units.
@@ -111,9 +110,9 @@ animation.CrossFade("bear_run");
 }
 // Turn rate falls as speed rises: 80–100°/s at 0.8, zero at 2.25, so a full-speed charge runs
 // straight.
-transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(target, angle, (55 + UnityEngine.Random.Range(0, 15)) * (2.25f - ram_speed) * Time.deltaTime)), 0);
+transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (55 + UnityEngine.Random.Range(0, 15)) * (2.25f - charge_speed) * Time.deltaTime)), 0);
 // 11.2 to 31.5 units per second.
-transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 14 * ram_speed);
+transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 14 * charge_speed);
 } else {
 if(state == 9) {
 UnityEngine.Debug.Log("avoid");
@@ -123,20 +122,19 @@ animation.CrossFade("bear_attack");
 } else {
 animation.CrossFade("bear_run");
 }
-var old_rotation_0= transform.rotation;
+var old_rotation= transform.rotation;
 transform.LookAt(((GameObject)threat).transform.position);
 // Heads directly away from the threat.
 var flipped_y= (transform.rotation.eulerAngles.y - 180);
-var other= transform.rotation;
-var euler= other.eulerAngles;
-var new_y= flipped_y;
-euler.y = new_y;
-other.eulerAngles= euler;
-transform.rotation= other;
-var angle_0= transform.rotation.eulerAngles.y;
-transform.rotation= old_rotation_0;
-var target_0= transform.rotation.eulerAngles.y;
-transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(target_0, angle_0, 90 * Time.deltaTime)), 0);
+var away_rotation= transform.rotation;
+var euler= away_rotation.eulerAngles;
+euler.y = flipped_y;
+away_rotation.eulerAngles= euler;
+transform.rotation= away_rotation;
+var target_y= transform.rotation.eulerAngles.y;
+transform.rotation= old_rotation;
+var current_y= transform.rotation.eulerAngles.y;
+transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * Time.deltaTime)), 0);
 transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 16);
 // Flees until farther than about 17.3 units. hp is checked before the decrement, so with hp 1 the
 // first spear leads to a shake and the second to state 3.
@@ -155,25 +153,25 @@ animation.CrossFade("bear_shake");
  }
 // Outside the else chain, so state 3 set above runs in the same frame.
 if(state == 3) {
-var old_rotation_1= transform.rotation;
+var old_rotation= transform.rotation;
 transform.LookAt(((GameObject)threat).transform.position);
-var angle_1= transform.rotation.eulerAngles.y;
-transform.rotation= old_rotation_1;
-var target_1= transform.rotation.eulerAngles.y;
-if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(target_1, angle_1, 180), -180, 180), cycle(target_1, -180, 180)), -180, 180))) < 65) {
-ram_speed += 0.01f;
+var target_y= transform.rotation.eulerAngles.y;
+transform.rotation= old_rotation;
+var current_y= transform.rotation.eulerAngles.y;
+if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(current_y, target_y, 180), -180, 180), cycle(current_y, -180, 180)), -180, 180))) < 65) {
+charge_speed += 0.01f;
 } else {
-ram_speed -= 0.01f;
+charge_speed -= 0.01f;
 }
-if(ram_speed < 0.8f) {
-ram_speed= 0.8f;
+if(charge_speed < 0.8f) {
+charge_speed= 0.8f;
 } else {
-if(ram_speed > 2.5f) {
-ram_speed= 2.5f;
+if(charge_speed > 2.5f) {
+charge_speed= 2.5f;
 }
 }
-transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(target_1, angle_1, 90 * (2.5f - ram_speed) * Time.deltaTime)), 0);
-transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 12.8f * ram_speed);
+transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - charge_speed) * Time.deltaTime)), 0);
+transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 12.8f * charge_speed);
 death_charge_time -= Time.deltaTime;
 // The die animation covers the last second; the drops happen once at 0.1 because state 6 follows.
 if(death_charge_time <= 1) {
@@ -228,8 +226,8 @@ return RuntimeServices.InvokeBinaryOperator("op_Addition", value, min);
 }
 [Boo.Lang.DuckTyped()]
 public new virtual object angle_rotate ( object angle , object target , object speed ){
-var position= cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", target, angle), -180, 180);
-return RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", position, RuntimeServices.InvokeUnaryOperator("op_UnaryNegation", speed))) ? RuntimeServices.InvokeBinaryOperator("op_Subtraction", angle, speed) : (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", position, speed)) ? RuntimeServices.InvokeBinaryOperator("op_Addition", angle, speed) : target);
+var diff= cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", target, angle), -180, 180);
+return RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", diff, RuntimeServices.InvokeUnaryOperator("op_UnaryNegation", speed))) ? RuntimeServices.InvokeBinaryOperator("op_Subtraction", angle, speed) : (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", diff, speed)) ? RuntimeServices.InvokeBinaryOperator("op_Addition", angle, speed) : target);
  }
 public virtual IEnumerator  OnCollisionEnter ( Collision other ){
 // Any spear hit before death starts the flee, even while asleep.
@@ -241,7 +239,7 @@ stuck_spear.parent= transform;
 Destroy(other.gameObject);
 }
 if(other.gameObject.tag == "Player" && state != 6) {
-var instance= ((GameObject)(Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation)));
+Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation);
 Destroy(GameObject.FindGameObjectWithTag("Player"));
 yield return new WaitForSeconds(10);
 die();
@@ -275,13 +273,12 @@ distance_to_guy= (player.transform.position - transform.position).sqrMagnitude;
 var enemies= GameObject.FindGameObjectsWithTag("seal");
 GameObject enemy= null;
 var index= 0;
-var array= enemies;
-var length= array.Length;
+var length= enemies.Length;
 for (;index <length; index++){
-var offset= (array[index].transform.position - transform.position);
+var offset= (enemies[index].transform.position - transform.position);
 var cur_distance= offset.sqrMagnitude;
 if(cur_distance < closest_distance) {
-enemy= array[index];
+enemy= enemies[index];
 closest_distance= cur_distance;
 }
 }
