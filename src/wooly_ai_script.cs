@@ -28,13 +28,13 @@ public class wooly_ai_script : MonoBehaviour
 	public IEnumerator sendEventID(object e)
 	{
 		int pid = PlayerPrefs.GetInt("pid");
-		WWWForm form2 = new WWWForm();
-		form2.AddField("p",pid);
-		form2.GetType().InvokeMember("AddField", System.Reflection.BindingFlags.InvokeMethod, null, form2, new object[] {"e", e});
-		WWW w2 = new WWW("http://events.example/butler/add_iktsua_event.php", form2);
-		yield return w2;
-		if (w2.error != null)
-			print(w2.error);
+		WWWForm form = new WWWForm();
+		form.AddField("p",pid);
+		form.GetType().InvokeMember("AddField", System.Reflection.BindingFlags.InvokeMethod, null, form, new object[] {"e", e});
+		WWW w = new WWW("http://events.example/butler/add_iktsua_event.php", form);
+		yield return w;
+		if (w.error != null)
+			print(w.error);
 	}
 
 	public void Update()
@@ -43,21 +43,21 @@ public class wooly_ai_script : MonoBehaviour
 		if (threat == null) return;
 		// sqrMagnitude is squared distance, so the 600 test below means within about 24.5 units
 		// (24.5² ≈ 600).
-		Vector3 thinger = (Vector3)(((object)threat).GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(((object)threat).GetType().GetProperty("transform").GetValue(threat, null), null) - transform.position;
-		float magnitude = thinger.sqrMagnitude;
+		Vector3 to_threat = (Vector3)(threat.GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(threat.GetType().GetProperty("transform").GetValue(threat, null), null) - transform.position;
+		float sqr_distance = to_threat.sqrMagnitude;
 		if (state == 2)
 		{
 			animation.CrossFade("charge");
 			// LookAt is only used to read the yaw toward the player; the old rotation is put back
 			// so angle_rotate can cap how fast it turns.
-			Quaternion quat = transform.rotation;
-			transform.GetType().InvokeMember("LookAt", System.Reflection.BindingFlags.InvokeMethod, null, transform, new object[] {(((object)threat).GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(((object)threat).GetType().GetProperty("transform").GetValue(threat, null), null)});
-			float o = transform.rotation.eulerAngles.y;
-			transform.rotation = quat;
-			float a = transform.rotation.eulerAngles.y;
+			Quaternion old_rotation = transform.rotation;
+			transform.GetType().InvokeMember("LookAt", System.Reflection.BindingFlags.InvokeMethod, null, transform, new object[] {(threat.GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(threat.GetType().GetProperty("transform").GetValue(threat, null), null)});
+			float target_y = transform.rotation.eulerAngles.y;
+			transform.rotation = old_rotation;
+			float current_y = transform.rotation.eulerAngles.y;
 			// Within 45° of facing the player it gains 0.01 speed per frame; otherwise it loses
 			// 0.005.
-			if (Mathf.Abs(Convert.ToSingle(cycle(Convert.ToSingle(cycle(angle_rotate(a, o, 180), -180, 180)) - Convert.ToSingle(cycle(a, -180, 180)), -180, 180))) < 45)
+			if (Mathf.Abs(Convert.ToSingle(cycle(Convert.ToSingle(cycle(angle_rotate(current_y, target_y, 180), -180, 180)) - Convert.ToSingle(cycle(current_y, -180, 180)), -180, 180))) < 45)
 				ram_speed += 0.01f;
 			else
 				ram_speed -= 0.005f;
@@ -67,8 +67,8 @@ public class wooly_ai_script : MonoBehaviour
 				ram_speed = 4.2f;
 			// Turning slows as speed rises and stops at 4.2. At 0.8 with the lowest roll it turns
 			// 15 × 3.4 = 51° per second.
-			transform.rotation = Quaternion.Euler(0, Convert.ToSingle(angle_rotate(a, o, (15 + UnityEngine.Random.Range(0, 15)) * (4.2f - ram_speed) * Time.deltaTime)), 0);
-			if (magnitude < 600)
+			transform.rotation = Quaternion.Euler(0, Convert.ToSingle(angle_rotate(current_y, target_y, (15 + UnityEngine.Random.Range(0, 15)) * (4.2f - ram_speed) * Time.deltaTime)), 0);
+			if (sqr_distance < 600)
 				if (!(drift))
 					transform.Translate(Vector3.forward * Time.deltaTime * 5.5f * ram_speed);
 				else
@@ -79,11 +79,11 @@ public class wooly_ai_script : MonoBehaviour
 		if (state == 3)
 		{
 			animation.CrossFade("charge");
-			Quaternion quat = transform.rotation;
-			transform.GetType().InvokeMember("LookAt", System.Reflection.BindingFlags.InvokeMethod, null, transform, new object[] {(((object)threat).GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(((object)threat).GetType().GetProperty("transform").GetValue(threat, null), null)});
-			float o = transform.rotation.eulerAngles.y;
-			transform.rotation = quat;
-			float a = transform.rotation.eulerAngles.y;
+			Quaternion old_rotation = transform.rotation;
+			transform.GetType().InvokeMember("LookAt", System.Reflection.BindingFlags.InvokeMethod, null, transform, new object[] {(threat.GetType().GetProperty("transform").GetValue(threat, null)).GetType().GetProperty("position").GetValue(threat.GetType().GetProperty("transform").GetValue(threat, null), null)});
+			float target_y = transform.rotation.eulerAngles.y;
+			transform.rotation = old_rotation;
+			float current_y = transform.rotation.eulerAngles.y;
 			ram_speed -= 0.02f;
 			if (ram_speed < 0.8f)
 				ram_speed = 0.8f;
@@ -92,7 +92,7 @@ public class wooly_ai_script : MonoBehaviour
 			// Starting from 1.9, it keeps steering only for the first 0.2 seconds after being
 			// speared.
 			if (death_charge_time >= 1.7f)
-				transform.rotation = Quaternion.Euler(0, Convert.ToSingle(angle_rotate(a, o, (15 + UnityEngine.Random.Range(0, 15)) * (4.2f - ram_speed) * Time.deltaTime)), 0);
+				transform.rotation = Quaternion.Euler(0, Convert.ToSingle(angle_rotate(current_y, target_y, (15 + UnityEngine.Random.Range(0, 15)) * (4.2f - ram_speed) * Time.deltaTime)), 0);
 			if (drift)
 				transform.Translate(Vector3.forward * Time.deltaTime * 5.5f * ram_speed / 2);
 			else
@@ -125,12 +125,12 @@ public class wooly_ai_script : MonoBehaviour
 	{
 		// Wraps val into [min, max). For example, cycle(190, -180, 180) gives 370 % 360 = 10,
 		// minus 180, which is -170.
-		float thing = Mathf.Round(Convert.ToSingle(max) - Convert.ToSingle(min));
-		float mod = (Convert.ToSingle(val) - Convert.ToSingle(min)) % thing;
+		float span = Mathf.Round(Convert.ToSingle(max) - Convert.ToSingle(min));
+		float remainder = (Convert.ToSingle(val) - Convert.ToSingle(min)) % span;
 		// C# % keeps the sign of the dividend, so a negative remainder is shifted up into range.
-		if (mod < 0)
-			mod = mod + thing;
-		return mod + Convert.ToSingle(min);
+		if (remainder < 0)
+			remainder = remainder + span;
+		return remainder + Convert.ToSingle(min);
 	}
 
 	[Boo.Lang.DuckTyped]
