@@ -166,8 +166,8 @@ public class fox_ai_script : MonoBehaviour {
 	//Function returns the closest threat's game object
 	public GameObject FindClosestThreat () {
 		//Variables to be used to compare the threats with the player. We need the closest
-		float buff_distance = Mathf.Infinity; 
-		Vector3 compar; //Offset from the fox to a threat
+		float closest_distance = Mathf.Infinity; 
+		Vector3 offset; //Offset from the fox to a threat
 		GameObject closest = null;
 
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
@@ -198,14 +198,14 @@ public class fox_ai_script : MonoBehaviour {
 			threats = threats.Concat(dogs);
 
 			foreach (GameObject threat in threats) {
-				compar = threat.transform.position - transform.position; 
-				if (compar.sqrMagnitude < buff_distance) {
+				offset = threat.transform.position - transform.position; 
+				if (offset.sqrMagnitude < closest_distance) {
 					closest = threat;
-					buff_distance = compar.sqrMagnitude;
+					closest_distance = offset.sqrMagnitude;
 				}
 			}
 			//set closest to the player or the local closest threat
-			closest = (distance >= buff_distance) ? closest : player;
+			closest = (distance >= closest_distance) ? closest : player;
 		}
 		return closest;				
 	}

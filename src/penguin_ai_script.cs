@@ -39,19 +39,18 @@ public class penguin_ai_script : MonoBehaviour
 		int pid = UnityEngine.PlayerPrefs.GetInt("pid");
 		WWWForm form = new WWWForm();
 		form.AddField("p", pid);
-		UnityRuntimeServices.Invoke(form, "AddField", new object[2]{(object)"e", e}, typeof (MonoBehaviour));
+		UnityRuntimeServices.Invoke(form, "AddField", new object[2]{"e", e}, typeof (MonoBehaviour));
 		WWW w = new WWW("http://events.example/butler/add_iktsua_event.php", form);
 		yield return w;
-		if ((string) w.error != (string) null)
-			print((object) w.error);
+		if (w.error != null)
+			print(w.error);
 	}
 
 	public virtual void Update()
 	{
 		// The threat is searched for only every other frame. The distance below is still measured
 		// every frame, against the last threat found.
-		bool jq = true;
-		if (sense == jq)
+		if (sense)
 			threat = FindClosestThreat();
 
 		sense = !sense;
@@ -108,7 +107,7 @@ public class penguin_ai_script : MonoBehaviour
 				// LookAt is used only to find the bearing to the threat. Adding 180 gives the
 				// heading away from it. The saved rotation is then restored, so the turn toward
 				// that heading is limited to 90 degrees per second.
-				Quaternion x = this.transform.rotation;
+				Quaternion old_rotation = this.transform.rotation;
 				this.transform.LookAt(threat.transform.position);
 				float away_y = this.transform.rotation.eulerAngles.y - 180;
 				Quaternion away = this.transform.rotation;
@@ -117,9 +116,9 @@ public class penguin_ai_script : MonoBehaviour
 				away.eulerAngles = away_euler;
 				this.transform.rotation = away;
 				float target_y = this.transform.rotation.eulerAngles.y;
-				this.transform.rotation = x;
+				this.transform.rotation = old_rotation;
 				float current_y = this.transform.rotation.eulerAngles.y;
-				this.transform.rotation = Quaternion.Euler(0, ((float)RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * Time.deltaTime))), 0);
+				this.transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * Time.deltaTime)), 0);
 				this.transform.Translate(Vector3.forward * Time.deltaTime * 4.1f);
 				if (distance_to_threat >= sight_range)
 					state = 0;
@@ -145,11 +144,11 @@ public class penguin_ai_script : MonoBehaviour
 	[Boo.Lang.DuckTyped]
 	public virtual object cycle(object val, object min, object max)
 	{
-		float r = Mathf.Round(((float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min))));
-		object ret = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), r);
-		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", ret, 0)))
-			ret = RuntimeServices.InvokeBinaryOperator("op_Addition", ret, r);
-		return RuntimeServices.InvokeBinaryOperator("op_Addition", ret, min);
+		float span = Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", max, min)));
+		object remainder = RuntimeServices.InvokeBinaryOperator("op_Modulus", RuntimeServices.InvokeBinaryOperator("op_Subtraction", val, min), span);
+		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", remainder, 0)))
+			remainder = RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, span);
+		return RuntimeServices.InvokeBinaryOperator("op_Addition", remainder, min);
 	}
 
 	[Boo.Lang.DuckTyped]
@@ -200,25 +199,25 @@ public class penguin_ai_script : MonoBehaviour
 		// the predator is kept.
 		if (player_distance <= 2200)
 		{
-			GameObject[] badguys1 = GameObject.FindGameObjectsWithTag("bear");
-			GameObject[] badguys2 = GameObject.FindGameObjectsWithTag("wolf");
-			GameObject[] badguys3 = GameObject.FindGameObjectsWithTag("moose");
-			GameObject[] badguys4 = GameObject.FindGameObjectsWithTag("mammoth");
-			GameObject[] badguys5 = GameObject.FindGameObjectsWithTag("yak");
-			GameObject[] badguys6 = GameObject.FindGameObjectsWithTag("dog");
-			var badguys = System.Linq.Enumerable.Concat<GameObject>(badguys1, badguys2);
-			badguys = System.Linq.Enumerable.Concat<GameObject>(badguys, badguys3);
-			badguys = System.Linq.Enumerable.Concat<GameObject>(badguys, badguys4);
-			badguys = System.Linq.Enumerable.Concat<GameObject>(badguys, badguys5);
-			badguys = System.Linq.Enumerable.Concat<GameObject>(badguys, badguys6);
-			foreach (GameObject bg in badguys)
+			GameObject[] bears = GameObject.FindGameObjectsWithTag("bear");
+			GameObject[] wolves = GameObject.FindGameObjectsWithTag("wolf");
+			GameObject[] moose = GameObject.FindGameObjectsWithTag("moose");
+			GameObject[] mammoths = GameObject.FindGameObjectsWithTag("mammoth");
+			GameObject[] yaks = GameObject.FindGameObjectsWithTag("yak");
+			GameObject[] dogs = GameObject.FindGameObjectsWithTag("dog");
+			var predators = System.Linq.Enumerable.Concat<GameObject>(bears, wolves);
+			predators = System.Linq.Enumerable.Concat<GameObject>(predators, moose);
+			predators = System.Linq.Enumerable.Concat<GameObject>(predators, mammoths);
+			predators = System.Linq.Enumerable.Concat<GameObject>(predators, yaks);
+			predators = System.Linq.Enumerable.Concat<GameObject>(predators, dogs);
+			foreach (GameObject predator in predators)
 			{
-				diff = bg.transform.position - this.transform.position;
+				diff = predator.transform.position - this.transform.position;
 				curDistance = UnityRuntimeServices.GetProperty(diff, "sqrMagnitude");
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", curDistance, distance)))
 				{
-					closest = bg;
-					distance = ((float)RuntimeServices.UnboxSingle(curDistance));
+					closest = predator;
+					distance = RuntimeServices.UnboxSingle(curDistance);
 				}
 			}
 			if (player_distance < distance)

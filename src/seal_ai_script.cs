@@ -109,16 +109,16 @@ public class seal_ai_script : MonoBehaviour
 				animation.CrossFade("Run");
 				// LookAt then minus 180 gives the heading away from the threat; the old rotation
 				// is restored so the turn is limited to 90 degrees per second.
-				var rel = transform.rotation;
+				var oldRotation = transform.rotation;
 				transform.LookAt(threat.transform.position);
 				float targetAngle = transform.rotation.eulerAngles.y - 180;
 				transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, targetAngle, transform.rotation.eulerAngles.z);
 				targetAngle = transform.rotation.eulerAngles.y;
 
-				transform.rotation = rel; 
-				float pastAngle = transform.rotation.eulerAngles.y;
+				transform.rotation = oldRotation; 
+				float currentAngle = transform.rotation.eulerAngles.y;
 				// Pitch and roll are reset to zero here.
-				transform.rotation = Quaternion.Euler(0, System.Convert.ToSingle(angle_rotate(pastAngle, targetAngle, 90 * Time.deltaTime)), 0);
+				transform.rotation = Quaternion.Euler(0, System.Convert.ToSingle(angle_rotate(currentAngle, targetAngle, 90 * Time.deltaTime)), 0);
 			
 				transform.Translate(Vector3.forward * scale * Time.deltaTime * 4.1f);
 				if (distance_to_threat >= sight_range) state = 0;
@@ -202,9 +202,9 @@ public class seal_ai_script : MonoBehaviour
 	
 	public GameObject FindClosestThreat(){
 		float shortestDistance = Mathf.Infinity;
-		float compare;
-		Vector3 distance;	
-		GameObject targetObject = null;
+		float sqrDistance;
+		Vector3 offset;	
+		GameObject closest = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		if (player == null) return null;
 		// Beyond about 47 units (squared 2200) the predator search is skipped and the player is
@@ -212,32 +212,32 @@ public class seal_ai_script : MonoBehaviour
 		if ((player.transform.position - transform.position).sqrMagnitude > 2200){
 			return player;
 		} else {
-			GameObject[] gos4 = GameObject.FindGameObjectsWithTag("bear");
-			GameObject[] gos3 = GameObject.FindGameObjectsWithTag("wolf");
-			GameObject[] gos8 = GameObject.FindGameObjectsWithTag("moose");
-			GameObject[] gos9 = GameObject.FindGameObjectsWithTag("mammoth");
-			GameObject[] gos10 = GameObject.FindGameObjectsWithTag("yak");
-			GameObject[] gos11 = GameObject.FindGameObjectsWithTag("dog");
-			var gos = System.Linq.Enumerable.Concat(gos4, gos3);
-			gos = System.Linq.Enumerable.Concat(gos, gos8);
-			gos = System.Linq.Enumerable.Concat(gos, gos9);
-			gos = System.Linq.Enumerable.Concat(gos, gos10);
-			gos = System.Linq.Enumerable.Concat(gos, gos11);
+			GameObject[] bears = GameObject.FindGameObjectsWithTag("bear");
+			GameObject[] wolves = GameObject.FindGameObjectsWithTag("wolf");
+			GameObject[] moose = GameObject.FindGameObjectsWithTag("moose");
+			GameObject[] mammoths = GameObject.FindGameObjectsWithTag("mammoth");
+			GameObject[] yaks = GameObject.FindGameObjectsWithTag("yak");
+			GameObject[] dogs = GameObject.FindGameObjectsWithTag("dog");
+			var predators = System.Linq.Enumerable.Concat(bears, wolves);
+			predators = System.Linq.Enumerable.Concat(predators, moose);
+			predators = System.Linq.Enumerable.Concat(predators, mammoths);
+			predators = System.Linq.Enumerable.Concat(predators, yaks);
+			predators = System.Linq.Enumerable.Concat(predators, dogs);
 		
-			if (!(System.Linq.Enumerable.Count(gos) == 0)) {
+			if (!(System.Linq.Enumerable.Count(predators) == 0)) {
 				
-				foreach (GameObject go  in gos){
-					distance = go.transform.position - transform.position;
-					compare = distance.sqrMagnitude;
-					if (compare < shortestDistance){
-						targetObject = go;
-						shortestDistance = compare;
+				foreach (GameObject predator  in predators){
+					offset = predator.transform.position - transform.position;
+					sqrDistance = offset.sqrMagnitude;
+					if (sqrDistance < shortestDistance){
+						closest = predator;
+						shortestDistance = sqrDistance;
 					}
 				}
 			}
 			// Ties go to the animal; with no animals found, shortestDistance stays infinite and
 			// the player is returned.
-			return shortestDistance <= (player.transform.position - transform.position).sqrMagnitude ? targetObject : player;
+			return shortestDistance <= (player.transform.position - transform.position).sqrMagnitude ? closest : player;
 		}
 	}
 }
