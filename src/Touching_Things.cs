@@ -21,8 +21,8 @@ public class BirdScript : MonoBehaviour
 		// Orbits the origin at 45 units, 0.2 degrees per frame, so the speed depends on frame
 		// rate.
 		currentRotation = currentRotation + 0.2f;
-		rotation.eulerAngles = new Vector3((float)0, currentRotation, 0.2f); 
-		transform.LookAt(new Vector3((float)0, (float)0, (float)0)); 
+		rotation.eulerAngles = new Vector3(0, currentRotation, 0.2f); 
+		transform.LookAt(new Vector3(0, 0, 0)); 
 		transform.position = rotation * radius; 
 	}
 
@@ -97,7 +97,7 @@ public class mouse_follow : MonoBehaviour
 	public static Vector3 aim_point;
 	[NonSerialized]
 	public static Vector3 heading;
-	object obj;
+	object aimer;
 	GameObject player;
 	int spearCollidableLayer;
 
@@ -105,7 +105,7 @@ public class mouse_follow : MonoBehaviour
 
 	public virtual void  Start ()
 	{
-		obj = transform.Find("Aimer").gameObject; 
+		aimer = transform.Find("Aimer").gameObject; 
 		player = GameObject.FindGameObjectWithTag("Player"); 
 		spearCollidableLayer = 1 << LayerMask.NameToLayer("SpearCollidable"); 
 	}
@@ -113,11 +113,11 @@ public class mouse_follow : MonoBehaviour
 	public virtual void  Update ()
 	{
 		// The aiming marker is hidden while the backpack is open.
-		RuntimeServices.SetProperty(UnityRuntimeServices.GetProperty(obj, "renderer"), "enabled", !backpack.on); 
-		UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[]{new UnityRuntimeServices.MemberValueTypeChange(obj, "renderer", UnityRuntimeServices.GetProperty(obj, "renderer"))}); 
+		RuntimeServices.SetProperty(UnityRuntimeServices.GetProperty(aimer, "renderer"), "enabled", !backpack.on); 
+		UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[]{new UnityRuntimeServices.MemberValueTypeChange(aimer, "renderer", UnityRuntimeServices.GetProperty(aimer, "renderer"))}); 
 		Plane playerPlane = new Plane(Vector3.up, player.transform.position); 
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition); 
-		float hitdist = (float)0.0f; 
+		float hitdist = 0.0f; 
 		// The cursor is projected onto a horizontal plane through the player. If the ray misses,
 		// for example when parallel to the plane, the marker keeps last frame's spot.
 		if (playerPlane.Raycast(ray, out hitdist))
@@ -187,9 +187,9 @@ public class OutOfTown : MonoBehaviour
 			{
 
 			GameObject tut = new GameObject();
-			Component controls  = tut.AddComponent("alert");
+			Component tut_alert  = tut.AddComponent("alert");
 			tut.transform.tag = "tut";
-			RuntimeServices.SetProperty(controls.GetComponent("alert"), "splash_texture", tut_cant_leave); 
+			RuntimeServices.SetProperty(tut_alert.GetComponent("alert"), "splash_texture", tut_cant_leave); 
 
 			}
 	}
@@ -241,7 +241,7 @@ public class RamAiScript : MonoBehaviour
 		transform.localScale = transform.localScale * scale;
 
 		// Idle and walk take turns, each lasting 10 to 20 seconds.
-		idle_walk_timer = 10.0f + UnityEngine.Random.Range((float)0, 10f); 
+		idle_walk_timer = 10.0f + UnityEngine.Random.Range(0, 10f); 
 		animation.CrossFade("idle"); 
 		alerted = false;
 		threat = FindClosestThreat(); 
@@ -283,7 +283,7 @@ public class RamAiScript : MonoBehaviour
 				idle_walk_timer = idle_walk_timer - Time.deltaTime; 
 				if (!(idle_walk_timer > 0))
 				{
-					idle_walk_timer = 10.0f + UnityEngine.Random.Range((float)0, 10f); 
+					idle_walk_timer = 10.0f + UnityEngine.Random.Range(0, 10f); 
 					if (state == 0)
 					{
 						state = 1; 
@@ -414,7 +414,7 @@ public class RamAiScript : MonoBehaviour
 					}
 
 					// -------- MAKE THE CHANGES
-					transform.rotation = Quaternion.Euler((float)0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2.2f) - ram_speed)) * Time.deltaTime))))), (float)0); 
+					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2.2f) - ram_speed)) * Time.deltaTime))))), 0); 
 
 					if (!drift)
 						transform.Translate(Vector3.forward * Time.deltaTime * 6f * ram_speed); 
@@ -460,7 +460,7 @@ public class RamAiScript : MonoBehaviour
 
 				// At the top clamp of 2.2 times scale the step is zero, so a ram fleeing at full
 				// speed stops turning.
-				transform.rotation = Quaternion.Euler((float)0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2.2f) - ram_speed)) * Time.deltaTime))))), (float)0); 
+				transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((50 * ((scale * 2.2f) - ram_speed)) * Time.deltaTime))))), 0); 
 
 				if (!drift)
 					transform.Translate(Vector3.forward * Time.deltaTime * 6f * ram_speed); 
@@ -523,7 +523,7 @@ public class RamAiScript : MonoBehaviour
 				}
 
 			// -------- MAKE THE CHANGES
-			transform.rotation = Quaternion.Euler((float)0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((105 * ((scale * 2.5f) - ram_speed)) * Time.deltaTime))))), (float)0); 
+			transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(currentRotation, desiredRotation, ((((105 * ((scale * 2.5f) - ram_speed)) * Time.deltaTime))))), 0); 
 			
 
 			if (!drift)
@@ -637,7 +637,7 @@ public class RamAiScript : MonoBehaviour
 		// ragdoll is left in its place.
 		if (other.gameObject.tag == "Player" && state != 6)
 		{
-			GameObject rag = (GameObject)Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation); 
+			Instantiate(rag_prefab, other.gameObject.transform.position, other.gameObject.transform.rotation); 
 			Destroy(GameObject.FindGameObjectWithTag("Player")); 
 		}
 		 
@@ -744,7 +744,7 @@ public class CollideWithSpear : MonoBehaviour
 	{
 		if (other.gameObject.tag == "spear")
 		{
-			GameObject good = (GameObject)Instantiate(Good_prefab, transform.position, transform.rotation); 
+			Instantiate(Good_prefab, transform.position, transform.rotation); 
 		}		 
 	}
 
