@@ -68,14 +68,14 @@ public class backpack : MonoBehaviour
     public virtual System.Collections.IEnumerator sendEventID(object e)
     {
         int pid = PlayerPrefs.GetInt("pid");
-        WWWForm form2 = new WWWForm();
-        form2.AddField("p",pid);
-        form2.AddField("e",System.Convert.ToString(e));
-        WWW w2 = new WWW("http://game-events.example/butler/add_iktsua_event.php",form2);
-        yield return w2;
-        if (w2.error != null)
+        WWWForm form = new WWWForm();
+        form.AddField("p",pid);
+        form.AddField("e",System.Convert.ToString(e));
+        WWW w = new WWW("http://game-events.example/butler/add_iktsua_event.php",form);
+        yield return w;
+        if (w.error != null)
         {
-            print(w2.error);
+            print(w.error);
         }
     }
     public virtual void die()
@@ -111,7 +111,6 @@ public class backpack : MonoBehaviour
     }
     public virtual void Update()
     {
-        bool dt = true;
         if (skins>max_skins)
         {
             skins = max_skins;
@@ -120,7 +119,7 @@ public class backpack : MonoBehaviour
         {
             meat = max_meat;
         }
-        if (on == dt)
+        if (on)
         {
             // With the coat on, warmth drains by (max_skins+1-skins)/max_skins per second, times
             // cold_factor. With max_skins 50, no furs drain 1.02/s and 50 furs drain 0.02/s.
@@ -146,14 +145,13 @@ public class backpack : MonoBehaviour
         if (stamina <= 0)
         {
             stamina = 0;
-            GameObject ragdoll;
-            ragdoll = ((GameObject)(Instantiate(rag_prefab, this.transform.position, this.transform.rotation) as GameObject));
+            Instantiate(rag_prefab, this.transform.position, this.transform.rotation);
             Destroy(this.gameObject);
         }
-        if (on == dt)
+        if (on)
         {
             // The drop_now check stops a second press from restarting the 0.8 s drop delay.
-            if (Input.GetKeyUp("space") && simple_movement_script.can_move == dt && !drop_now)
+            if (Input.GetKeyUp("space") && simple_movement_script.can_move && !drop_now)
             {
                 GetComponent<AudioSource>().PlayOneShot(drop_snd,1);
                 drop_timer = 0.8f;
@@ -162,7 +160,7 @@ public class backpack : MonoBehaviour
         }
         else
         {
-            if (Input.GetKeyUp("space") && simple_movement_script.can_move == dt)
+            if (Input.GetKeyUp("space") && simple_movement_script.can_move)
             {
                 float cdist = float.PositiveInfinity;
                 GameObject cloak_og;
@@ -188,7 +186,7 @@ public class backpack : MonoBehaviour
             stamina = max_stamina;
         }
         // The coat spawns 0.3 below the player. The carried food and fur counts restart from zero.
-        if (drop_timer<0 && drop_now == dt)
+        if (drop_timer<0 && drop_now)
         {
             drop_now = false;
             Instantiate(coat_prefab,this.transform.position+new Vector3(0f,-0.3f,0f),Quaternion.identity);
@@ -206,33 +204,33 @@ public class backpack : MonoBehaviour
         // is destroyed.
         if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && warmth<50 && cold_before == false)
         {
-            GameObject dmg;
-            dmg = new GameObject();
+            GameObject hint;
+            hint = new GameObject();
             cold_before = true;
-            Component comp0;
-            comp0 = dmg.AddComponent("alert");
-            dmg.transform.tag = "tut";
-            comp0.GetComponent<alert>().splash_texture = tut_need_coat;
+            Component hint_alert;
+            hint_alert = hint.AddComponent("alert");
+            hint.transform.tag = "tut";
+            hint_alert.GetComponent<alert>().splash_texture = tut_need_coat;
         }
         if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && warmth<5 && froze_before == false)
         {
-            GameObject dmg;
-            dmg = new GameObject();
+            GameObject hint;
+            hint = new GameObject();
             froze_before = true;
-            Component comp0;
-            comp0 = dmg.AddComponent("alert");
-            dmg.transform.tag = "tut";
-            comp0.GetComponent<alert>().splash_texture = tut_froze;
+            Component hint_alert;
+            hint_alert = hint.AddComponent("alert");
+            hint.transform.tag = "tut";
+            hint_alert.GetComponent<alert>().splash_texture = tut_froze;
         }
         if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && stamina<90 && eat_before == false)
         {
-            GameObject dmg;
-            dmg = new GameObject();
+            GameObject hint;
+            hint = new GameObject();
             eat_before = true;
-            Component comp0;
-            comp0 = dmg.AddComponent("alert");
-            dmg.transform.tag = "tut";
-            comp0.GetComponent<alert>().splash_texture = tut_eat;
+            Component hint_alert;
+            hint_alert = hint.AddComponent("alert");
+            hint.transform.tag = "tut";
+            hint_alert.GetComponent<alert>().splash_texture = tut_eat;
         }
         // Eating needs stamina or warmth under 99. It adds 30 stamina and 10 warmth, capped at
         // their maximums, and reports event 16.
@@ -240,7 +238,7 @@ public class backpack : MonoBehaviour
         {
             if (stamina<99 || warmth<99)
             {
-                if (meat>0 && on == dt)
+                if (meat>0 && on)
                 {
                     stamina = Mathf.Min(stamina+30, max_stamina);
                     warmth = Mathf.Min(warmth+10, max_warmth);
@@ -274,7 +272,7 @@ public class backpack : MonoBehaviour
             Vector3 distt = dog.transform.position - this.transform.position;
             float dist = distt.sqrMagnitude;
             // A squared distance under 5 means the dog is within about 2.24 units.
-            if (on == dt && dist<5 && dog_ai_script.mouth == 1)
+            if (on && dist<5 && dog_ai_script.mouth == 1)
             {
                 dog_ai_script.mouth = 0;
                 meat = meat + 1;
@@ -307,8 +305,6 @@ public class backpack : MonoBehaviour
     }
     public virtual void OnGUI()
     {
-        bool yes = true;
-
         GUI.depth = 3;
         if (warmth<30)
         {
@@ -335,16 +331,16 @@ public class backpack : MonoBehaviour
         GUI.DrawTexture(new Rect(Screen.width*5/64f,Screen.height*0.07f,(Screen.width*0.293f/2)*(stamina/max_stamina),Screen.height*0.069f/2),HUD_hp_tile_texture);
         GUI.DrawTexture(new Rect(Screen.width*0.02625f,Screen.height*0.144444f,(Screen.width*0.274f/2)*(warmth/max_warmth),Screen.height*0.05111f/2),HUD_warmth_tile_texture);
         GUI.DrawTexture(new Rect(0,0,Screen.width*0.26f,Screen.height*0.214f),HUD_framework_texture);
-        if (on == yes)
+        if (on)
         {
-            GUI.Label(new Rect(Screen.width*0.019375f,Screen.height*0.043333f,Screen.width*0.0775f/2,Screen.height*0.19f/3),"Food: \n" + Mathf.Round((float)meat)+"/"+Mathf.Round((float)max_meat),TextStyle);
-            GUI.Label(new Rect(Screen.width*0.024375f,Screen.height*0.171111f,Screen.width*0.09375f/2,Screen.height*0.07f/3),"Furs: " + Mathf.Round((float)skins),TextStyle);
+            GUI.Label(new Rect(Screen.width*0.019375f,Screen.height*0.043333f,Screen.width*0.0775f/2,Screen.height*0.19f/3),"Food: \n" + Mathf.Round(meat)+"/"+Mathf.Round(max_meat),TextStyle);
+            GUI.Label(new Rect(Screen.width*0.024375f,Screen.height*0.171111f,Screen.width*0.09375f/2,Screen.height*0.07f/3),"Furs: " + Mathf.Round(skins),TextStyle);
         }
         else
         {
             // Without the coat, the display shows carried food out of 4 and carried furs.
-            GUI.Label(new Rect(Screen.width*0.019375f,Screen.height*0.043333f,Screen.width*0.0775f/2,Screen.height*0.19f/3),"Food: \n" + Mathf.Round((float)meat2) + "/" + 4,TextStyle);
-            GUI.Label(new Rect(Screen.width*0.024375f,Screen.height*0.171111f,Screen.width*0.09375f/2,Screen.height*0.07f/3),"Furs: " + Mathf.Round((float)skins2),TextStyle);
+            GUI.Label(new Rect(Screen.width*0.019375f,Screen.height*0.043333f,Screen.width*0.0775f/2,Screen.height*0.19f/3),"Food: \n" + Mathf.Round(meat2) + "/" + 4,TextStyle);
+            GUI.Label(new Rect(Screen.width*0.024375f,Screen.height*0.171111f,Screen.width*0.09375f/2,Screen.height*0.07f/3),"Furs: " + Mathf.Round(skins2),TextStyle);
         }
         if (Input.GetKey("m"))
         {

@@ -46,7 +46,6 @@ public class simple_movement_script : MonoBehaviour
 	}
 	void Update ()
 	{
-		bool j = true;
 		// On the first frame the backpack is filled from saved values, with two bonus meat.
 		if (step == 0)
 		{
@@ -87,7 +86,7 @@ public class simple_movement_script : MonoBehaviour
 		}
 		// The else belongs to the inner if: releasing with throwing set but range at most
 		// stab_range (under about half a second of charge) cancels instead of throwing.
-		if (Input.GetMouseButtonUp(0) && throwing == j) if (range > stab_range && backpack.on == false)
+		if (Input.GetMouseButtonUp(0) && throwing) if (range > stab_range && backpack.on == false)
 		{
 			can_move = false;
 			throw_timer = 0.39f;
@@ -102,7 +101,7 @@ public class simple_movement_script : MonoBehaviour
 		if (throw_timer > 0) throw_timer -= Time.deltaTime;
 		
 		// Fires only once the timer has passed below zero, after the 0.39 second wind-up.
-		if (throw_timer < 0 && throwing_now == j)
+		if (throw_timer < 0 && throwing_now)
 		{
 			throwing_now = false;
 			throwing = false;
@@ -119,23 +118,22 @@ public class simple_movement_script : MonoBehaviour
 			spear = true;
          }
          if (other.gameObject.tag == "fire") {
-			backpack.warmth = 100;
+			backpack.warmth = backpack.max_warmth;
 			backpack.stamina += 4.5f * Time.deltaTime;
 			
 			// The fire tutorial shows once per session and only when no other "tut" object exists.
 			if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && !fire_shown)
 			{
-				var gameObj8 = new GameObject();
+				var hint = new GameObject();
 				fire_shown = true;
-				var ec4 = gameObj8.AddComponent("alert");
-				gameObj8.transform.tag = "tut";
-				((alert) ec4.GetComponent("alert")).splash_texture = tut_fire;
+				var hint_alert = hint.AddComponent("alert");
+				hint.transform.tag = "tut";
+				((alert) hint_alert.GetComponent("alert")).splash_texture = tut_fire;
 			}
 		}
 	}
 	
 	void OnTriggerEnter (Collider other){
-		bool i = true;
 		if (other.gameObject.tag == "fire") {
 			PlayerPrefs.SetInt("x", (int) transform.position.x);
 			// The fire save stores height plus 3, and loading adds 2 more.
@@ -149,7 +147,7 @@ public class simple_movement_script : MonoBehaviour
         
         // With the backpack open pickups are unlimited; otherwise meat and skins stop at 4 each,
         // berries never.
-        if (backpack.on == i) {
+        if (backpack.on) {
 			if (other.gameObject.tag == "meat") { 
 				backpack.meat += 1;
 	            AudioSource.PlayClipAtPoint(pickUpSound, transform.position);

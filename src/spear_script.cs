@@ -20,8 +20,7 @@ public class spear_script : MonoBehaviour
     private float alive_timer;
     public virtual void Start()
     {
-        this.audio.PlayOneShot(this.throw_snd, (float)1);
-        Quaternion look_here = Quaternion.LookRotation(mouse_follow.aim_point - this.transform.position);
+        this.audio.PlayOneShot(this.throw_snd, 1);
         Vector3 diff = mouse_follow.aim_point - this.transform.position;
         diff.Normalize();
         this.transform.forward = diff;
@@ -57,26 +56,23 @@ public class spear_script : MonoBehaviour
         // last one wins, for example -8 * deltaTime beyond 700.
         if (distance_sq > 50)
         {
-            float temp = -Time.deltaTime * 6;
-            Vector3 temp2 = this.transform.forward;
-            temp2.y = temp;
-            this.transform.forward = temp2;
+            Vector3 forward = this.transform.forward;
+            forward.y = -Time.deltaTime * 6;
+            this.transform.forward = forward;
         }
 
         if (distance_sq > 600)
         {
-            float temp = -Time.deltaTime * 7;
-            Vector3 temp2 = this.transform.forward;
-            temp2.y = temp;
-            this.transform.forward = temp2;
+            Vector3 forward = this.transform.forward;
+            forward.y = -Time.deltaTime * 7;
+            this.transform.forward = forward;
         }
 
         if (distance_sq > 700)
         {
-            float temp = -Time.deltaTime * 8;
-            Vector3 temp2 = this.transform.forward;
-            temp2.y = temp;
-            this.transform.forward = temp2;
+            Vector3 forward = this.transform.forward;
+            forward.y = -Time.deltaTime * 8;
+            this.transform.forward = forward;
         }
     }
 

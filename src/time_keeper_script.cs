@@ -40,24 +40,24 @@ public class time_keeper_script : MonoBehaviour
 	{
 		if (GameObject.FindGameObjectsWithTag("tut").Length == 0 && !map_shown)
 		{
-			GameObject gameObject = new GameObject();
+			GameObject hint = new GameObject();
 			map_shown = true;
-			Component component = gameObject.AddComponent("alert");
-			gameObject.transform.tag = "tut";
-			RuntimeServices.SetProperty(component.GetComponent("alert"), "splash_texture", tut_map);
+			Component hint_alert = hint.AddComponent("alert");
+			hint.transform.tag = "tut";
+			RuntimeServices.SetProperty(hint_alert.GetComponent("alert"), "splash_texture", tut_map);
 		}
 		dt -= Time.deltaTime;
 		// For the last 45 seconds of a cycle, lights dim and snow thickens on every frame, so that
 		// effect grows with frame rate; cold rises 5% a second.
 		if (dt < 45f)
 		{
-			int num = 0;
-			GameObject[] array = GameObject.FindGameObjectsWithTag("light");
-			int num2 = array.Length;
-			while (num < num2)
+			int i = 0;
+			GameObject[] lights = GameObject.FindGameObjectsWithTag("light");
+			int count = lights.Length;
+			while (i < count)
 			{
-				array[num].gameObject.light.intensity /= 1.001f;
-				num++;
+				lights[i].gameObject.light.intensity /= 1.001f;
+				i++;
 			}
 			backpack.cold_factor *= Mathf.Pow(1.05f, Time.deltaTime);
 			particleSystem.emissionRate *= 1.002f;
@@ -72,13 +72,13 @@ public class time_keeper_script : MonoBehaviour
 		// back.
 		if (dt > 555f)
 		{
-			int num3 = 0;
-			GameObject[] array2 = GameObject.FindGameObjectsWithTag("light");
-			int num4 = array2.Length;
-			while (num3 < num4)
+			int i = 0;
+			GameObject[] lights = GameObject.FindGameObjectsWithTag("light");
+			int count = lights.Length;
+			while (i < count)
 			{
-				array2[num3].gameObject.light.intensity *= 1.001f;
-				num3++;
+				lights[i].gameObject.light.intensity *= 1.001f;
+				i++;
 			}
 			backpack.cold_factor /= Mathf.Pow(1.05f, Time.deltaTime);
 			particleSystem.emissionRate /= 1.002f;
