@@ -28,7 +28,7 @@ public class RagDoll : MonoBehaviour {
         if (thing.tag == "Player") 
         {
 
-            GameObject instance = (GameObject)Instantiate(thePrefab, thing.transform.position, thing.transform.rotation);
+            Instantiate(thePrefab, thing.transform.position, thing.transform.rotation);
             Destroy(GameObject.Find ("Man"));
             // The level load happens five seconds after the ragdoll spawns.
             yield return new WaitForSeconds(5);

@@ -16,7 +16,7 @@ public static int year= 1;
 [NonSerialized]
 public static int lifetime= 1;
 public virtual void  Awake (){
-guiTexture.pixelInset= new Rect(0, 0, (float)Screen.width, (float)Screen.height);
+guiTexture.pixelInset= new Rect(0, 0, Screen.width, Screen.height);
  }
 public virtual void  Update (){
 if(sceneStarting) {

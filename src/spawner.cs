@@ -36,7 +36,7 @@ public class spawner : MonoBehaviour
 			if (timer <= 0 && spawned < max_spawned && distanceToPlayer > 3500) {
 				spawned++;
 				if (spawned == max_spawned) year_to_produce = screen_fade_script.year + years_to_go_dormant;
-				float angle =(float) Random.Range(0, 6.28f);
+				float angle = Random.Range(0, 6.28f);
 				// Radius is uniform, so spawns cluster toward the centre.
 				var radius = Random.Range(0, range);
 				Instantiate(enemy_prefab, transform.position + new Vector3(radius * Mathf.Cos(angle), yoffset, radius * Mathf.Sin(angle)), Quaternion.identity);

@@ -16,7 +16,6 @@ public class talk_script : MonoBehaviour
 
 	public virtual void Update()
 	{
-		bool flag = true;
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hitInfo = default(RaycastHit);
 		// Only colliders within 16 units of the cursor ray count. A miss or an untagged hit hides
@@ -44,16 +43,15 @@ public class talk_script : MonoBehaviour
 		{
 			can_talk = false;
 		}
-		if (Input.GetMouseButtonDown(0) && can_talk == flag && simple_movement_script.can_move)
+		if (Input.GetMouseButtonDown(0) && can_talk && simple_movement_script.can_move)
 		{
-			Transform transform = (Transform)UnityEngine.Object.Instantiate(textbox_prefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			UnityEngine.Object.Instantiate(textbox_prefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
 		}
 	}
 
 	public virtual void OnGUI()
 	{
-		bool flag = true;
-		if (can_talk == flag && simple_movement_script.can_move)
+		if (can_talk && simple_movement_script.can_move)
 		{
 			// The icon is a centred square one tenth of the screen width, so a 1920-wide screen
 			// gives a 192-pixel icon offset 96 pixels from centre.
