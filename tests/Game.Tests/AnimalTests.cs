@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J27 prey, J28 beasts, J29 bosses, set up as the game's scenes hold them.
+// Prey, beasts and bosses, set up as the game's scenes hold them.
 public class AnimalTests : Scene
 {
     static GameObject Animal<T>(string tag, Vector3 position) where T : MonoBehaviour

@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// J1-J6 and J32: the menu, the pop-ups and event reporting through the server stand-in.
+// The menu, the pop-ups and event reporting through the server stand-in.
 public class MenuTests : Scene
 {
     static menu_script Menu()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J7-J18: the player as the game's scene holds it.
+// The player as the game's scene holds it.
 public class PlayerTests : Scene
 {
     GameObject man;

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J30 death and rebirth, J31 scenery.
+// Death and rebirth, and scenery.
 public class SceneryTests : Scene
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J20 world generation, J21 spawner, J22 ground.
+// World generation, the spawner and the ground.
 public class WorldGenerationTests : Scene
 {
     static readonly Dictionary<EBiomeTypes, float> cold = new Dictionary<EBiomeTypes, float> {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J19 talking, J23 day cycle, J24 winter, J25 village, J26 doors.
+// Talking, the day cycle, winter, the village and the doors.
 public class WorldTests : Scene
 {
     [Fact]
