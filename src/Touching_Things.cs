@@ -272,10 +272,10 @@ public class RamAiScript : MonoBehaviour
 		threat = FindClosestThreat(); 
 		if (threat == null) return;
 		object distance_vector = RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(threat, "transform"), "position"), transform.position); 
-		object distance_difference = UnityRuntimeServices.GetProperty(distance_vector, "sqrMagnitude"); 
+		object sqr_distance = UnityRuntimeServices.GetProperty(distance_vector, "sqrMagnitude"); 
 
 		// This is full sight (the biggie)
-		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", distance_difference, (12500))))
+		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, (12500))))
 		{
 			if (state == 0 || state == 1)
 			{
@@ -297,7 +297,7 @@ public class RamAiScript : MonoBehaviour
 				 
 
 				// The inside full sight (The mediumish size)
-				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", distance_difference, (scale * (sight_range + random_range)))))
+				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", sqr_distance, (scale * (sight_range + random_range)))))
 				{
 					state = 5; 
 				}
@@ -333,22 +333,22 @@ public class RamAiScript : MonoBehaviour
 				}
 				animation.CrossFade("alert"); 
 				// the setup the states when they get close to you
-				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", distance_difference, (scale * (random_range + avoid_range)))) && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", distance_difference, (scale * (charge_range + random_range)))))
+				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, (scale * (random_range + avoid_range)))) && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", sqr_distance, (scale * (charge_range + random_range)))))
 				{
 					state = 4; 
 				}
 				else 
-					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", distance_difference, (scale * (charge_range + random_range)))) && RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(threat, "tag"), "Player"))
+					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", sqr_distance, (scale * (charge_range + random_range)))) && RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(threat, "tag"), "Player"))
 					{
 						state = 2; 
 					}
 					else 
-						if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", distance_difference, (scale * (random_range + sight_range)))))
+						if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", sqr_distance, (scale * (random_range + sight_range)))))
 						{
 							state = 0; 
 						}
 						else 
-							if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", distance_difference, (scale * (random_range + avoid_range)))))
+							if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_distance, (scale * (random_range + avoid_range)))))
 							{
 								state = 4; 
 							}
@@ -376,7 +376,7 @@ public class RamAiScript : MonoBehaviour
 					animation.CrossFade("run"); 
 
 					//--- Too far from player - stop pursuing !
-					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", distance_difference, (scale * (sight_range + random_range)))))
+					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", sqr_distance, (scale * (sight_range + random_range)))))
 					{
 						state = 1; 
 					}
@@ -467,13 +467,13 @@ public class RamAiScript : MonoBehaviour
 				else 
 						transform.Translate(Vector3.forward * Time.deltaTime * 6f *ram_speed* 0.65f); 
 
-				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", distance_difference, (scale * (sight_range + random_range)))))
+				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThanOrEqual", sqr_distance, (scale * (sight_range + random_range)))))
 				{
 					state = 1; 
 					alerted = false;
 				}
 				else 
-					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", distance_difference, (scale *(random_range + charge_range)))) && RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(threat, "tag"), "Player"))
+					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", sqr_distance, (scale *(random_range + charge_range)))) && RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(threat, "tag"), "Player"))
 					{
 						state = 2; 
 					}
@@ -687,15 +687,15 @@ public class RamAiScript : MonoBehaviour
 	public virtual GameObject FindClosestThreat()
 	{
 		
-		float min_distance_key = Mathf.Infinity;
+		float closest_distance = Mathf.Infinity;
 		object distance_vector = null;
 		object sqr_magnitude = null;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		if (player == null) return null;
 
 		// Distances here are squared magnitudes, so 5000 covers about 70.7 units of real distance.
-		Vector3 min_distance_vector = player.transform.position - transform.position;
-		distance_to_guy = min_distance_vector.sqrMagnitude;
+		Vector3 to_player = player.transform.position - transform.position;
+		distance_to_guy = to_player.sqrMagnitude;
 		GameObject ret;
 		GameObject closest = null;
 
@@ -709,16 +709,16 @@ public class RamAiScript : MonoBehaviour
 			foreach (GameObject threat in Enumerable.Concat<GameObject>(wolves, dogs)) {
 				distance_vector = threat.transform.position - transform.position; 
 				sqr_magnitude = UnityRuntimeServices.GetProperty(distance_vector, "sqrMagnitude");
-				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_magnitude, (min_distance_key)))) {
+				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", sqr_magnitude, (closest_distance)))) {
 					closest = threat; 
-					min_distance_key = RuntimeServices.UnboxSingle(sqr_magnitude);
+					closest_distance = RuntimeServices.UnboxSingle(sqr_magnitude);
 				} 
 
 			}
 			// The player is returned unless some wolf or dog is at least as close. On a tie the
-			// animal wins. If no wolf or dog exists, min_distance_key stays Infinity and the
+			// animal wins. If no wolf or dog exists, closest_distance stays Infinity and the
 			// player is returned.
-			ret = distance_to_guy >= min_distance_key ? closest : player;
+			ret = distance_to_guy >= closest_distance ? closest : player;
 		} else {
 			ret = player;
 		}
