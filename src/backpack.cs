@@ -162,16 +162,16 @@ public class backpack : MonoBehaviour
         {
             if (Input.GetKeyUp("space") && simple_movement_script.can_move)
             {
-                float cdist = float.PositiveInfinity;
-                GameObject cloak_og;
-                cloak_og = GameObject.FindGameObjectWithTag("cloak");
-                if (cloak_og)
+                float cloak_distance = float.PositiveInfinity;
+                GameObject cloak;
+                cloak = GameObject.FindGameObjectWithTag("cloak");
+                if (cloak)
                 {
-                    cdist = (cloak_og.transform.position-this.transform.position).sqrMagnitude;
+                    cloak_distance = (cloak.transform.position-this.transform.position).sqrMagnitude;
                     // A squared distance under 32 means the cloak is within about 5.66 units.
-                    if (cdist < 32)
+                    if (cloak_distance < 32)
                     {
-                        Destroy(cloak_og.gameObject);
+                        Destroy(cloak.gameObject);
                         on = true;
                     }
                 }
@@ -269,8 +269,8 @@ public class backpack : MonoBehaviour
         dog = GameObject.FindGameObjectWithTag("dog");
         if (dog)
         {
-            Vector3 distt = dog.transform.position - this.transform.position;
-            float dist = distt.sqrMagnitude;
+            Vector3 to_dog = dog.transform.position - this.transform.position;
+            float dist = to_dog.sqrMagnitude;
             // A squared distance under 5 means the dog is within about 2.24 units.
             if (on && dist<5 && dog_ai_script.mouth == 1)
             {
@@ -319,12 +319,12 @@ public class backpack : MonoBehaviour
 
         GUI.depth = 1;
         UpdateSettings();
-        Matrix4x4 matx;
+        Matrix4x4 saved_matrix;
         // The matrix is saved and then restored so the rotation affects only the compass.
-        matx = GUI.matrix;
+        saved_matrix = GUI.matrix;
         GUIUtility.RotateAroundPivot(-this.transform.rotation.eulerAngles.y+180,pivot);
         GUI.DrawTexture(rect,compass_tex);
-        GUI.matrix = matx;
+        GUI.matrix = saved_matrix;
         GUI.backgroundColor = Color.clear;
         // food&skins indicator
         GUI.DrawTexture(new Rect(0,0,Screen.width*0.26f,Screen.height*0.214f),HUD_backshade_texture);
