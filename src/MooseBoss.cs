@@ -30,7 +30,7 @@ public class MooseBoss : MonoBehaviour
     private bool drift;
     private float death_charge_time = 4.2f;
     private int shake_timer = -100;
-    private float charge_speed = 1f;
+    private float ram_speed = 1f;
     private GameObject threat;
     private Transform stuck_spear;
 
@@ -43,13 +43,13 @@ public class MooseBoss : MonoBehaviour
     public virtual IEnumerator sendEventID(object e)
     {
         int pid=PlayerPrefs.GetInt("pid");
-        WWWForm form=new WWWForm();
-        form.AddField("p",pid);
-        UnityRuntimeServices.Invoke(form, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
-        WWW w=new WWW("http://events.example/butler/add_iktsua_event.php", form);
-        yield return w;
-        if(w.error!=null)
-            print(w.error);
+        WWWForm form2=new WWWForm();
+        form2.AddField("p",pid);
+        UnityRuntimeServices.Invoke(form2, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
+        WWW w2=new WWW("http://events.example/butler/add_iktsua_event.php", form2);
+        yield return w2;
+        if(w2.error!=null)
+            print(w2.error);
     }
 
     public virtual void Update()
@@ -108,21 +108,21 @@ public class MooseBoss : MonoBehaviour
             // error: current_y 350, target_y 10 gives 10 - (-10) = 20, under 45, so speed rises.
             if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(current_y, target_y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(current_y, -180, 180)), -180, 180))) < 45)
             {
-                charge_speed += 0.01f;
+                ram_speed += 0.01f;
             }
             else
             {
-                charge_speed -= 0.01f;
+                ram_speed -= 0.01f;
             }
             // Speed moves 0.01 per frame within 0.8–2.5; going from bottom to top takes 170
             // frames.
-            if (charge_speed < 0.8f)
+            if (ram_speed < 0.8f)
             {
-                charge_speed = 0.8f;
+                ram_speed = 0.8f;
             }
-            else if (charge_speed > 2.5f)
+            else if (ram_speed > 2.5f)
             {
-                charge_speed = 2.5f;
+                ram_speed = 2.5f;
             }
             if (sqr_distance < 60)
             {
@@ -132,17 +132,17 @@ public class MooseBoss : MonoBehaviour
             {
                 animation.CrossFade("thrash");
             }
-            // Turn rate is 45–59°/s times (2.5 - charge_speed): 76.5–100.3°/s at 0.8, and no turning
+            // Turn rate is 45–59°/s times (2.5 - ram_speed): 76.5–100.3°/s at 0.8, and no turning
             // at top speed.
-            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (45 + UnityEngine.Random.Range(0, 15)) * (2.5f - charge_speed) * Time.deltaTime)), 0);
+            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (45 + UnityEngine.Random.Range(0, 15)) * (2.5f - ram_speed) * Time.deltaTime)), 0);
             if (!drift)
             {
-                // 12 units/s scaled by charge_speed; drift zones cut it to 65%.
-                transform.Translate(Vector3.forward * Time.deltaTime * 12 * charge_speed);
+                // 12 units/s scaled by ram_speed; drift zones cut it to 65%.
+                transform.Translate(Vector3.forward * Time.deltaTime * 12 * ram_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 12 * charge_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 12 * ram_speed * 0.65f);
             }
         }
         else if (state == 9)
@@ -173,11 +173,11 @@ public class MooseBoss : MonoBehaviour
             transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * Time.deltaTime)), 0);
             if (!drift)
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 16 * charge_speed);
+                transform.Translate(Vector3.forward * Time.deltaTime * 16 * ram_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 16 * charge_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 16 * ram_speed * 0.65f);
             }
             // hp is checked before it is decremented, so the beast survives hp + 1 flees: with hp
             // 1, the first ends in state 10 and the second in the death charge.
@@ -206,28 +206,28 @@ public class MooseBoss : MonoBehaviour
             var current_y = transform.rotation.eulerAngles.y;
             if (Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.UnboxSingle(cycle(angle_rotate(current_y, target_y, 180), -180, 180)) - RuntimeServices.UnboxSingle(cycle(current_y, -180, 180)), -180, 180))) < 65)
             {
-                charge_speed += 0.01f;
+                ram_speed += 0.01f;
             }
             else
             {
-                charge_speed -= 0.01f;
+                ram_speed -= 0.01f;
             }
-            if (charge_speed < 0.8f)
+            if (ram_speed < 0.8f)
             {
-                charge_speed = 0.8f;
+                ram_speed = 0.8f;
             }
-            else if (charge_speed > 2.5f)
+            else if (ram_speed > 2.5f)
             {
-                charge_speed = 2.5f;
+                ram_speed = 2.5f;
             }
-            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - charge_speed) * Time.deltaTime)), 0);
+            transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - ram_speed) * Time.deltaTime)), 0);
             if (!drift)
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 13 * charge_speed);
+                transform.Translate(Vector3.forward * Time.deltaTime * 13 * ram_speed);
             }
             else
             {
-                transform.Translate(Vector3.forward * Time.deltaTime * 13 * charge_speed * 0.65f);
+                transform.Translate(Vector3.forward * Time.deltaTime * 13 * ram_speed * 0.65f);
             }
             // The death charge lasts 4.2 s: thrash until 1 s remains, then the die animation.
             death_charge_time -= Time.deltaTime;

@@ -68,14 +68,14 @@ public class backpack : MonoBehaviour
     public virtual System.Collections.IEnumerator sendEventID(object e)
     {
         int pid = PlayerPrefs.GetInt("pid");
-        WWWForm form = new WWWForm();
-        form.AddField("p",pid);
-        form.AddField("e",System.Convert.ToString(e));
-        WWW w = new WWW("http://game-events.example/butler/add_iktsua_event.php",form);
-        yield return w;
-        if (w.error != null)
+        WWWForm form2 = new WWWForm();
+        form2.AddField("p",pid);
+        form2.AddField("e",System.Convert.ToString(e));
+        WWW w2 = new WWW("http://game-events.example/butler/add_iktsua_event.php",form2);
+        yield return w2;
+        if (w2.error != null)
         {
-            print(w.error);
+            print(w2.error);
         }
     }
     public virtual void die()

@@ -15,12 +15,12 @@ public class leave_bear_door : MonoBehaviour
     public virtual IEnumerator sendEventID(object e)
     {
         int pid = PlayerPrefs.GetInt("pid");
-        WWWForm form = new WWWForm();
-        form.AddField("p", pid);
-        form.AddField("e", e.ToString());
-        WWW w = (new WWW("http://events.example/game/add_event.php", form));
-        yield return w;
-        if (w.error != null) { print(w.error); }
+        WWWForm form2 = new WWWForm();
+        form2.AddField("p", pid);
+        form2.AddField("e", e.ToString());
+        WWW w2 = (new WWW("http://events.example/game/add_event.php", form2));
+        yield return w2;
+        if (w2.error != null) { print(w2.error); }
     }
     public virtual void OnTriggerEnter(Collider thing)
     {

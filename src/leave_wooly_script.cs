@@ -16,14 +16,14 @@ public class leave_wooly_script : MonoBehaviour
     public virtual IEnumerator sendEventID(object e)
     {
         int pid=PlayerPrefs.GetInt("pid");
-        WWWForm form=new WWWForm();
-        form.AddField("p",pid);
+        WWWForm form2=new WWWForm();
+        form2.AddField("p",pid);
         // e is an untyped object, so the AddField overload is picked at run time.
-        UnityRuntimeServices.Invoke(form, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
-        WWW w=new WWW("http://events.example/butler/add_iktsua_event.php", form);
-        yield return w;
-        if(w.error!=null)
-            print(w.error);
+        UnityRuntimeServices.Invoke(form2, "AddField", new object[] {"e", e}, typeof(MonoBehaviour));
+        WWW w2=new WWW("http://events.example/butler/add_iktsua_event.php", form2);
+        yield return w2;
+        if(w2.error!=null)
+            print(w2.error);
     }
 
     public virtual void OnTriggerEnter(Collider thing)

@@ -12,7 +12,7 @@ public class moose_ai_script : MonoBehaviour
 	public float avoid_range = 140;
 	public float charge_range = 80;
 	public float distance_to_guy = 6;
-	private float charge_speed = 1;
+	private float ram_speed = 1;
 	private object threat;
 	public Transform meat;
 	public Transform skin;
@@ -30,14 +30,14 @@ public class moose_ai_script : MonoBehaviour
 	{
 		// PlayerPrefs returns 0 when no pid has been stored.
 		int pid = PlayerPrefs.GetInt("pid");
-		WWWForm form = new WWWForm();
-		form.AddField("p",pid);
-		form.AddField("e",System.Convert.ToString(e));
-		WWW w = new WWW("http://events.example/butler/add_iktsua_event.php",form);
-		yield return w;
-		if (w.error != null)
+		WWWForm form2 = new WWWForm();
+		form2.AddField("p",pid);
+		form2.AddField("e",System.Convert.ToString(e));
+		WWW w2 = new WWW("http://events.example/butler/add_iktsua_event.php",form2);
+		yield return w2;
+		if (w2.error != null)
 		{
-			print(w.error);
+			print(w2.error);
 		}
 	}
 
@@ -54,7 +54,7 @@ public class moose_ai_script : MonoBehaviour
 			if ((state == 0) || (state == 1))
 			{
 				// Resets the charge speed; the first charge frame clamps it up to 0.8.
-				charge_speed = 0.5f;
+				ram_speed = 0.5f;
 				idle_walk_timer -= Time.deltaTime;
 				if (idle_walk_timer <= 0)
 				{
@@ -127,30 +127,30 @@ public class moose_ai_script : MonoBehaviour
 					// it slows.
 					if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(current_angle,target_angle,180),-180,180)) - System.Convert.ToSingle(cycle(current_angle,-180,180)),-180,180))) < 45)
 					{
-						charge_speed += 0.01f;
+						ram_speed += 0.01f;
 					}
 					else
 					{
-						charge_speed -= 0.01f;
+						ram_speed -= 0.01f;
 					}
-					if (charge_speed < 0.8f)
+					if (ram_speed < 0.8f)
 					{
-						charge_speed = 0.8f;
+						ram_speed = 0.8f;
 					}
-					else if (charge_speed > 2.3f)
+					else if (ram_speed > 2.3f)
 					{
-						charge_speed = 2.3f;
+						ram_speed = 2.3f;
 					}
-					// Turn rate falls as speed rises, e.g. charge_speed 0.8 gives 50 * 1.5 = 75
+					// Turn rate falls as speed rises, e.g. ram_speed 0.8 gives 50 * 1.5 = 75
 					// degrees per second.
-					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,50 * (2.3f - charge_speed) * Time.deltaTime)),0);
+					transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,50 * (2.3f - ram_speed) * Time.deltaTime)),0);
 					if (!drift)
 					{
-						transform.Translate(Vector3.forward * Time.deltaTime * 6 * charge_speed);
+						transform.Translate(Vector3.forward * Time.deltaTime * 6 * ram_speed);
 					}
 					else
 					{
-						transform.Translate(Vector3.forward * Time.deltaTime * 6 * charge_speed * 0.65f);
+						transform.Translate(Vector3.forward * Time.deltaTime * 6 * ram_speed * 0.65f);
 					}
 				}
 			}
@@ -196,30 +196,30 @@ public class moose_ai_script : MonoBehaviour
 			var current_angle = transform.rotation.eulerAngles.y;
 			if (Mathf.Abs(System.Convert.ToSingle(cycle(System.Convert.ToSingle(cycle(angle_rotate(current_angle,target_angle,180),-180,180)) - System.Convert.ToSingle(cycle(current_angle,-180,180)),-180,180))) < 65)
 			{
-				charge_speed += 0.01f;
+				ram_speed += 0.01f;
 			}
 			else
 			{
-				charge_speed -= 0.01f;
+				ram_speed -= 0.01f;
 			}
-			if (charge_speed < 0.8f)
+			if (ram_speed < 0.8f)
 			{
-				charge_speed = 0.8f;
+				ram_speed = 0.8f;
 			}
-			else if (charge_speed > 2.4f)
+			else if (ram_speed > 2.4f)
 			{
-				charge_speed = 2.4f;
+				ram_speed = 2.4f;
 			}
 			// Turn rate reaches zero at the 2.4 cap, so a full-speed death charge holds its
 			// heading; at 0.8 it turns 96 degrees per second.
-			transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,60 * (2.4f - charge_speed) * Time.deltaTime)),0);
+			transform.rotation = Quaternion.Euler(0,System.Convert.ToSingle(angle_rotate(current_angle,target_angle,60 * (2.4f - ram_speed) * Time.deltaTime)),0);
 			if (!drift)
 			{
-				transform.Translate(Vector3.forward * Time.deltaTime * 10 * charge_speed);
+				transform.Translate(Vector3.forward * Time.deltaTime * 10 * ram_speed);
 			}
 			else
 			{
-				transform.Translate(Vector3.forward * Time.deltaTime * 10 * charge_speed * 0.65f);
+				transform.Translate(Vector3.forward * Time.deltaTime * 10 * ram_speed * 0.65f);
 			}
 			// The death charge lasts 3.5 seconds, and the last second plays the die animation.
 			death_charge_time -= Time.deltaTime;

@@ -18,7 +18,7 @@ public float avoid_range= 140f;
 public float charge_range= 80f;
 public float distance_to_guy= 6f;
 private int shake_timer= -100;
-private float charge_speed= 1f;
+private float ram_speed= 1f;
 private object threat;
 private Transform stuck_spear;
 public Transform meat;
@@ -41,13 +41,13 @@ state= 7;
 /// </summary>
 public virtual IEnumerator  sendEventID ( object e ){
 var pid= (PlayerPrefs.GetInt("pid"));
-var form= (new WWWForm());
-form.AddField("p",pid);
-RuntimeServices.Invoke(form, "AddField", new object[]{ "e", e });
-var w= new WWW("http://stats.example/butler/add_iktsua_event.php",form);
-yield return w;
-if(w.error != null) {
-print(w.error);
+var form2= (new WWWForm());
+form2.AddField("p",pid);
+RuntimeServices.Invoke(form2, "AddField", new object[]{ "e", e });
+var w2= new WWW("http://stats.example/butler/add_iktsua_event.php",form2);
+yield return w2;
+if(w2.error != null) {
+print(w2.error);
 }
  }
 public virtual void  Update (){
@@ -91,15 +91,15 @@ var current_y= transform.rotation.eulerAngles.y;
 // Speeds up while heading within 45° of the threat and slows otherwise, by 0.01 per frame, so 145
 // frames from 0.8 to 2.25.
 if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(current_y, target_y, 180), -180, 180), cycle(current_y, -180, 180)), -180, 180))) < 45) {
-charge_speed += 0.01f;
+ram_speed += 0.01f;
 } else {
-charge_speed -= 0.01f;
+ram_speed -= 0.01f;
 }
-if(charge_speed < 0.8f) {
-charge_speed= 0.8f;
+if(ram_speed < 0.8f) {
+ram_speed= 0.8f;
 } else {
-if(charge_speed > 2.25f) {
-charge_speed= 2.25f;
+if(ram_speed > 2.25f) {
+ram_speed= 2.25f;
 }
 }
 // Squared 60 is about 7.7 units.
@@ -110,9 +110,9 @@ animation.CrossFade("bear_run");
 }
 // Turn rate falls as speed rises: 80–100°/s at 0.8, zero at 2.25, so a full-speed charge runs
 // straight.
-transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (55 + UnityEngine.Random.Range(0, 15)) * (2.25f - charge_speed) * Time.deltaTime)), 0);
+transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, (55 + UnityEngine.Random.Range(0, 15)) * (2.25f - ram_speed) * Time.deltaTime)), 0);
 // 11.2 to 31.5 units per second.
-transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 14 * charge_speed);
+transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 14 * ram_speed);
 } else {
 if(state == 9) {
 UnityEngine.Debug.Log("avoid");
@@ -159,19 +159,19 @@ var target_y= transform.rotation.eulerAngles.y;
 transform.rotation= old_rotation;
 var current_y= transform.rotation.eulerAngles.y;
 if(Mathf.Abs(RuntimeServices.UnboxSingle(cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(current_y, target_y, 180), -180, 180), cycle(current_y, -180, 180)), -180, 180))) < 65) {
-charge_speed += 0.01f;
+ram_speed += 0.01f;
 } else {
-charge_speed -= 0.01f;
+ram_speed -= 0.01f;
 }
-if(charge_speed < 0.8f) {
-charge_speed= 0.8f;
+if(ram_speed < 0.8f) {
+ram_speed= 0.8f;
 } else {
-if(charge_speed > 2.5f) {
-charge_speed= 2.5f;
+if(ram_speed > 2.5f) {
+ram_speed= 2.5f;
 }
 }
-transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - charge_speed) * Time.deltaTime)), 0);
-transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 12.8f * charge_speed);
+transform.rotation= Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90 * (2.5f - ram_speed) * Time.deltaTime)), 0);
+transform.Translate(UnityEngine.Vector3.forward * Time.deltaTime * 12.8f * ram_speed);
 death_charge_time -= Time.deltaTime;
 // The die animation covers the last second; the drops happen once at 0.1 because state 6 follows.
 if(death_charge_time <= 1) {

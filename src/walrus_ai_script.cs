@@ -25,7 +25,7 @@ public class walrus_ai_script : MonoBehaviour
 	public float avoid_range = 140f;
 	public float charge_range = 80f;
 	public float distance_to_guy = 6f;
-	private float charge_speed = 1f;
+	private float ram_speed = 1f;
 	private object threat;
 	private bool die_sound_played;
 	private Transform stuck_spear;
@@ -92,7 +92,7 @@ public class walrus_ai_script : MonoBehaviour
 		{
 			if (state == 0 || state == 1)
 			{
-				charge_speed = 0.5f;
+				ram_speed = 0.5f;
 				idle_walk_timer -= Time.deltaTime;
 				// When the timer runs out the walrus toggles between idling and wandering and
 				// picks a new 10 to 20 second period.
@@ -207,27 +207,27 @@ public class walrus_ai_script : MonoBehaviour
 					// speeds up, otherwise it slows, so sharp turns cost speed.
 					if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 180), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 45)))
 					{
-						charge_speed += 0.01f;
+						ram_speed += 0.01f;
 					}
 					else
 					{
-						charge_speed -= 0.01f;
+						ram_speed -= 0.01f;
 					}
 
 					// Charge speed stays between 0.8 and 2.2.
-					if (!(charge_speed >= 0.8f))
+					if (!(ram_speed >= 0.8f))
 					{
-						charge_speed = 0.8f;
+						ram_speed = 0.8f;
 					}
-					else if (!(charge_speed <= 2.2f))
+					else if (!(ram_speed <= 2.2f))
 					{
-						charge_speed = 2.2f;
+						ram_speed = 2.2f;
 					}
 
 					// Turn rate falls as speed rises: at 0.8 it is 70 degrees per second, at 2.2
 					// it is 0.
-					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2.2f - charge_speed) * Time.deltaTime)), 0);
-					transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * charge_speed);
+					transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 50 * (2.2f - ram_speed) * Time.deltaTime)), 0);
+					transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * ram_speed);
 				}
 			}
 
@@ -288,25 +288,25 @@ public class walrus_ai_script : MonoBehaviour
 			// Same steering as the charge, but with a 65 degree margin.
 			if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", UnityRuntimeServices.Invoke(typeof(Mathf), "Abs", new object[]{cycle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", cycle(angle_rotate(oldY, newY, 180), -180, 180), cycle(oldY, -180, 180)), -180, 180)}, typeof(MonoBehaviour)), 65)))
 			{
-				charge_speed += 0.01f;
+				ram_speed += 0.01f;
 			}
 			else
 			{
-				charge_speed -= 0.01f;
+				ram_speed -= 0.01f;
 			}
 
-			if (!(charge_speed >= 0.8f))
+			if (!(ram_speed >= 0.8f))
 			{
-				charge_speed = 0.8f;
+				ram_speed = 0.8f;
 			}
-			else if (!(charge_speed <= 2.5f))
+			else if (!(ram_speed <= 2.5f))
 			{
-				charge_speed = 2.5f;
+				ram_speed = 2.5f;
 			}
 
 			// Speed here is capped at 2.5, so the turn rate falls to zero at top speed.
-			transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 105 * (2.5f - charge_speed) * Time.deltaTime)), 0);
-			transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * charge_speed);
+			transform.rotation = Quaternion.Euler(0, RuntimeServices.UnboxSingle(angle_rotate(oldY, newY, 105 * (2.5f - ram_speed) * Time.deltaTime)), 0);
+			transform.Translate(Vector3.forward * scale * Time.deltaTime * 5.5f * ram_speed);
 			// The dying charge lasts 3 seconds: running until 1 second is left, then the death
 			// animation, and at 0.1 seconds the drops appear.
 			death_charge_time -= Time.deltaTime;

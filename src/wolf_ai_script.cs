@@ -18,7 +18,7 @@ public class wolf_ai_script : MonoBehaviour
 
 	private float idle_walk_timer = 10f;
 
-	private float charge_speed = 1f;
+	private float ram_speed = 1f;
 
 	public float sight_range = 200f;
 
@@ -156,7 +156,7 @@ public class wolf_ai_script : MonoBehaviour
 			if (state == 3)
 			{
 				// The attack animation plays only inside 50 squared units and above 1.5 speed.
-				if (distance_to_man >= 50f || charge_speed <= 1.5f)
+				if (distance_to_man >= 50f || ram_speed <= 1.5f)
 				{
 					animation.CrossFade("run_fox");
 				}
@@ -176,30 +176,30 @@ public class wolf_ai_script : MonoBehaviour
 				// Otherwise it loses 0.01, clamped to 0.8..2.2.
 				if (Mathf.Abs(RuntimeServices.UnboxSingle(heading_error)) < 45f)
 				{
-					charge_speed += 0.01f;
+					ram_speed += 0.01f;
 				}
 				else
 				{
-					charge_speed -= 0.01f;
+					ram_speed -= 0.01f;
 				}
-				if (charge_speed < 0.8f)
+				if (ram_speed < 0.8f)
 				{
-					charge_speed = 0.8f;
+					ram_speed = 0.8f;
 				}
-				else if (charge_speed > 2.2f)
+				else if (ram_speed > 2.2f)
 				{
-					charge_speed = 2.2f;
+					ram_speed = 2.2f;
 				}
 				// Turning slows as speed builds: 126 degrees per second at 0.8 and zero at 2.2, so
 				// a full-speed charge runs straight.
-				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90f * (2.2f - charge_speed) * Time.deltaTime)), 0f);
+				transform.rotation = Quaternion.Euler(0f, RuntimeServices.UnboxSingle(angle_rotate(current_y, target_y, 90f * (2.2f - ram_speed) * Time.deltaTime)), 0f);
 				if (!drift)
 				{
-					transform.Translate(Vector3.forward * Time.deltaTime * 5f * charge_speed);
+					transform.Translate(Vector3.forward * Time.deltaTime * 5f * ram_speed);
 				}
 				else
 				{
-					transform.Translate(Vector3.forward * Time.deltaTime * 5f * charge_speed * 0.6f);
+					transform.Translate(Vector3.forward * Time.deltaTime * 5f * ram_speed * 0.6f);
 				}
 				if (!(distance_to_man < sight_range))
 				{

@@ -28,13 +28,13 @@ public class wooly_ai_script : MonoBehaviour
 	public IEnumerator sendEventID(object e)
 	{
 		int pid = PlayerPrefs.GetInt("pid");
-		WWWForm form = new WWWForm();
-		form.AddField("p",pid);
-		form.GetType().InvokeMember("AddField", System.Reflection.BindingFlags.InvokeMethod, null, form, new object[] {"e", e});
-		WWW w = new WWW("http://events.example/butler/add_iktsua_event.php", form);
-		yield return w;
-		if (w.error != null)
-			print(w.error);
+		WWWForm form2 = new WWWForm();
+		form2.AddField("p",pid);
+		form2.GetType().InvokeMember("AddField", System.Reflection.BindingFlags.InvokeMethod, null, form2, new object[] {"e", e});
+		WWW w2 = new WWW("http://events.example/butler/add_iktsua_event.php", form2);
+		yield return w2;
+		if (w2.error != null)
+			print(w2.error);
 	}
 
 	public void Update()

@@ -20,7 +20,7 @@ public class yak_ai_script : MonoBehaviour
 	public float avoid_range = 140f;
 	public float charge_range = 80f;
 	public float distance_to_guy = 6f;
-	float charge_speed = 1f;
+	float ram_speed = 1f;
 	GameObject threat;
 	object yak_buddy;
 	public Transform meat;
@@ -104,7 +104,7 @@ if(sqrDistToThreat< 12500)
 {
 	if(state==0 || state==1)
 	{
-		charge_speed = .5f;
+		ram_speed = .5f;
 		idle_walk_timer -= Time.deltaTime;
 		if(idle_walk_timer<=0)
 		{
@@ -147,19 +147,19 @@ if(sqrDistToThreat< 12500)
 		var curRot = transform.rotation.eulerAngles.y;
 		// This is the heading gap between the present and wanted yaw. Under 45 degrees the yak
 		// speeds up; otherwise it slows.
-		if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) charge_speed+= Time.deltaTime;
-		else charge_speed-= .01f;
-		if(charge_speed<scale*.8f)
-			charge_speed = scale*.8f;
-		else if(charge_speed> scale*2.2f)
-			charge_speed = scale*2.2f;
-		// Turning gets slower as speed nears its cap. At scale 1 and charge_speed 2.2, the turn
-		// step is 0.
-		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
+		if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) ram_speed+= Time.deltaTime;
+		else ram_speed-= .01f;
+		if(ram_speed<scale*.8f)
+			ram_speed = scale*.8f;
+		else if(ram_speed> scale*2.2f)
+			ram_speed = scale*2.2f;
+		// Turning gets slower as speed nears its cap. At scale 1 and ram_speed 2.2, the turn step
+		// is 0.
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*8f*charge_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*8f*ram_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*8f*charge_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*8f*ram_speed*.65f);
 	}
 	
 	if(state ==5)
@@ -202,17 +202,17 @@ if(sqrDistToThreat< 12500)
 		var goalRot = transform.rotation.eulerAngles.y;
 		transform.rotation = oldRotation;
 		var curRot = transform.rotation.eulerAngles.y;
-		 if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) charge_speed+= .01f;
-		else charge_speed-= .01f;
-		if(charge_speed<scale*.8f)
-			charge_speed = scale*.8f;
-		else if(charge_speed> scale*2.2f)
-			charge_speed = scale*2.2f;
-		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
+		 if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45) ram_speed+= .01f;
+		else ram_speed-= .01f;
+		if(ram_speed<scale*.8f)
+			ram_speed = scale*.8f;
+		else if(ram_speed> scale*2.2f)
+			ram_speed = scale*2.2f;
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
 		}
 	}
 	else if(state==4)
@@ -230,16 +230,16 @@ if(sqrDistToThreat< 12500)
 		transform.rotation = oldRotation;
 		var curRot = transform.rotation.eulerAngles.y;
 		if(Mathf.Abs(cycle(cycle(angle_rotate(curRot, goalRot, 180), -180, 180)- cycle( curRot, -180, 180), -180, 180))< 45)
-		 { charge_speed+= Time.deltaTime; alerted = true;}
-		if(charge_speed<scale*.8f)
-			charge_speed = scale*.8f;
-		else if(charge_speed> scale*2.2f)
-			charge_speed = scale*2.2f;
-		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-charge_speed)* Time.deltaTime), 0);
+		 { ram_speed+= Time.deltaTime; alerted = true;}
+		if(ram_speed<scale*.8f)
+			ram_speed = scale*.8f;
+		else if(ram_speed> scale*2.2f)
+			ram_speed = scale*2.2f;
+		transform.rotation= Quaternion.Euler(0, angle_rotate(curRot, goalRot, 50*(scale*2.2f-ram_speed)* Time.deltaTime), 0);
 		if(!drift)
-		transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
+		transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
 		else
-		transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
+		transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
 		// Once far enough away, the yak calms down and walks.
 		if(sqrDistToThreat>= scale*(sight_range +random_range))
 		{
@@ -265,17 +265,17 @@ if (state == 3)
 	var goalRotx = transform.rotation.eulerAngles.y;
 	transform.rotation = oldRotation;
 	var curRotx = transform.rotation.eulerAngles.y;
-	if(Mathf.Abs(cycle(cycle(angle_rotate(curRotx, goalRotx, 180), -180, 180)- cycle( curRotx, -180, 180), -180, 180))< 65) charge_speed+= .01f;
-	else charge_speed-= .01f;
-	if(charge_speed<scale*.8f)
-		charge_speed = scale*.8f;
-	else if(charge_speed> scale*2.5f)
-		charge_speed = scale*2.5f;
-	transform.rotation= Quaternion.Euler(0, angle_rotate(curRotx, goalRotx, 105*(scale*2.5f-charge_speed)* Time.deltaTime), 0);
+	if(Mathf.Abs(cycle(cycle(angle_rotate(curRotx, goalRotx, 180), -180, 180)- cycle( curRotx, -180, 180), -180, 180))< 65) ram_speed+= .01f;
+	else ram_speed-= .01f;
+	if(ram_speed<scale*.8f)
+		ram_speed = scale*.8f;
+	else if(ram_speed> scale*2.5f)
+		ram_speed = scale*2.5f;
+	transform.rotation= Quaternion.Euler(0, angle_rotate(curRotx, goalRotx, 105*(scale*2.5f-ram_speed)* Time.deltaTime), 0);
 	if(!drift)
-	transform.Translate (Vector3.forward*Time.deltaTime*6f*charge_speed);
+	transform.Translate (Vector3.forward*Time.deltaTime*6f*ram_speed);
 	else
-	transform.Translate(Vector3.forward*Time.deltaTime*6f*charge_speed*.65f);
+	transform.Translate(Vector3.forward*Time.deltaTime*6f*ram_speed*.65f);
 	// The speared yak charges for about 3 seconds. It switches to the die animation with 1 second
 	// left.
 	death_charge_time-=Time.deltaTime;
